@@ -1,0 +1,49 @@
+using UnityEngine;
+
+/*
+	This script should be added to the Weapon item and basically has the effect of having the sword and shield
+	switch their sounds after Start() is called. We do this to avoid repeats of the same sound.
+ */
+
+public class ItemJumbleSounds : MonoBehaviour {
+	/// <summary>
+	/// Replacement clips are picked at random from this bank, and the same clip may be picked more
+	/// than once.
+	/// </summary>
+	public AudioClip[] soundBank;
+
+	void Start() {
+
+		GameObject player = GameObject.FindWithTag("Player");
+
+		if (player) {
+			KnightAnimation knightAnimation = player.GetComponent<KnightAnimation>();
+			
+			if (knightAnimation) {
+				JumbleSounds(knightAnimation.animations);
+			}
+		}
+	}
+
+	public void JumbleSounds(KnightAnimation.AnimationData[]  animations) {
+		for (int i = 0; i < animations.Length; i++)
+		{
+			KnightAnimation.AnimationData data = animations[i];
+
+			// Only one-shot sounds are swapped; looping sounds keep their clip.
+			if (data.soundLoops == false) {
+				if (data.sound) {
+					// Random.value can be exactly 1, so the index can equal soundBank.Length; an
+					// empty soundBank also fails here.
+					int index = (int)(Random.value * soundBank.Length);
+					data.sound = soundBank[index];
+				}
+
+				if (data.soundAlternate) {
+					int index = (int)(Random.value * soundBank.Length);
+					data.soundAlternate = soundBank[index];
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to PlatformTools.
+/// </summary>
+public class iOSPlatformTools : PlatformTools {
+}
