@@ -52,7 +52,7 @@ public class GUIButton : MonoBehaviour {
 	public void UnregisterButton()
 	{
 		InputManager input = InputManager.Instance;
-		input.RegisterUIButton(this, hitRect);
+		input.UnregisterUIButton(this);
 	}
 	
 	public virtual void Setup()

@@ -20,12 +20,12 @@ public class Picker : MonoBehaviour
 		for (int i = 0; i < touchCount; ++i)
 		{
 			bool triggered = input.GetTouchTriggered(i);
+			RaycastHit hit;
 			// hover over
 			if (triggered || input.GetTouchPressed(i))
 			{
 				Ray ray = Camera.main.ScreenPointToRay(input.GetTouchPoint(i));
 				
-				RaycastHit hit;
 				// Picks reach at most 100 units from the camera, and only the nearest hit receives
 				// the message.
 				if (Physics.Raycast(ray, out hit, 100, layerMask))
@@ -34,8 +34,13 @@ public class Picker : MonoBehaviour
 					// held, so receivers can tell a tap from a hover. Receivers need not have a
 					// Touch method.
 					hit.transform.SendMessage("Touch", triggered, SendMessageOptions.DontRequireReceiver);
+					if (triggered)
+						hit.transform.SendMessage("TouchDown", null, SendMessageOptions.DontRequireReceiver);
 				}
 			}
+			// A touch that lifted sends TouchUp to what it was over.
+			else if (Physics.Raycast(Camera.main.ScreenPointToRay(input.GetTouchPoint(i)), out hit, 100, layerMask))
+				hit.transform.SendMessage("TouchUp", null, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 }
