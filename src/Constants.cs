@@ -60,6 +60,10 @@ public static class Constants {
 		GooglePlusGames = 17
 	};
 	
+	public enum Scene : int {
+		Store = 3
+	};
+	
 	public enum BuildType {
 		Debug,
 		Release,
