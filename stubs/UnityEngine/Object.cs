@@ -47,7 +47,7 @@ namespace UnityEngine
 
 		public static Object[] FindObjectsOfType(Type type)
 		{
-			Object[] found = Engine.Live().SelectMany(g => g.components).Where(c => c && type.IsInstanceOfType(c)).ToArray();
+			Object[] found = Engine.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(c => c && type.IsInstanceOfType(c)).ToArray();
 			Array typed = Array.CreateInstance(type, found.Length);
 			Array.Copy(found, typed, found.Length);
 			return (Object[])typed;
