@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class AchievementTests : GameTest
+{
+	class Platform : PlatformTools
+	{
+		public List<string> Calls = new List<string>();
+		public string Save;
+		public override void SetAchievementProgress(string name, float progress, bool silent) { Calls.Add(name + " " + progress + (silent ? " silent" : "")); }
+		public override void ShowAchievementDetails(string name, bool hidden) { Calls.Add("show " + name + (hidden ? " hidden" : "")); }
+		public override void HideAchievementDetails() { Calls.Add("hide"); }
+		public override void WriteInventory(string inventory) { Save = inventory; }
+		public override string GetInventory() { return Save; }
+	}
+
+	readonly Platform platform = new Platform();
+
+	public AchievementTests()
+	{
+		typeof(PlatformTools).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, platform);
+	}
+
+	static float Status(string name)
+	{
+		return InventoryManager.Instance.GetAchievementStatus(name);
+	}
+
+	[Fact]
+	public void LevelResultsRaiseAndKeep()
+	{
+		AchievementUnlocker.Instance.LevelCompleted(1, 12, 20, true, GameProgression.Rank.S);
+		InventoryManager.Instance.Save();
+		Assert.Equal(new[] { "world_1_progress 100", "rank_s 100", "secret_found 100" }, platform.Calls);
+		platform.Calls.Clear();
+		AchievementUnlocker.Instance.LevelCompleted(1, 3, 0, false, GameProgression.Rank.C);
+		Assert.Empty(platform.Calls);
+		InventoryManager.Instance.DeserializeInventory(platform.Save);
+		Assert.Equal(100f, Status("world_1_progress"));
+	}
+
+	[Fact]
+	public void DavyJonesLockerOnEnteringItsTrigger()
+	{
+		var trigger = new GameObject("Locker").AddComponent<BoxCollider>();
+		trigger.isTrigger = true;
+		trigger.gameObject.AddComponent<FireAchievement>();
+		var knight = new GameObject("Knight").AddComponent<BoxCollider>();
+		Engine.Step();
+		trigger.SendMessage("OnTriggerEnter", knight);
+		trigger.SendMessage("OnTriggerEnter", knight);
+		Assert.Equal(new[] { "davy_jones_locker 100" }, platform.Calls);
+	}
+
+	static Enemy Cockatrice()
+	{
+		var go = new GameObject("Cockatrice");
+		go.AddComponent<CockatriceCounter>();
+		return go.AddComponent<Enemy>();
+	}
+
+	[Fact]
+	public void CockatricesAllKilled()
+	{
+		var first = Cockatrice();
+		var second = Cockatrice();
+		Engine.Step();
+		first.SendMessage("HitComplete", false);
+		Engine.Step();
+		Assert.Equal(0f, Status("cockatrice_hunter"));
+		second.SendMessage("HitComplete", false);
+		Engine.Step();
+		Assert.Equal(100f, Status("cockatrice_hunter"));
+	}
+}
