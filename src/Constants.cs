@@ -60,6 +60,16 @@ public static class Constants {
 		GooglePlusGames = 17
 	};
 	
+	/// <summary>
+	/// Scene indices: the menus come first, and the levels follow from FirstLevel.
+	/// </summary>
+	public enum Scene : int {
+		Title = 1,
+		LevelSelect = 2,
+		Store = 3,
+		FirstLevel = 6
+	};
+	
 	public enum BuildType {
 		Debug,
 		Release,
