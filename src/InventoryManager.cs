@@ -819,8 +819,9 @@ public class InventoryManager : MonoBehaviour {
             // Serialize the dictionary back out...
             string jsonPackage = JsonWriter.Serialize(achievements);
 		
-            // ...and send it off to the platform to commit and save state
+            // ...send it off to the platform to commit, then save state
             PlatformTools.Instance.ConfirmAchievements(jsonPackage);
+            Save();
         }
         catch (System.Exception e)
         {
