@@ -144,6 +144,37 @@ public class SaveGameTests : GameTest
 		return manager;
 	}
 
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void NewGameThenTitle(bool debugBuild)
+	{
+		Debug.isDebugBuild = debugBuild;
+		InventoryManager manager = Boot();
+		Assert.IsType<AndroidPlatformTools>(PlatformTools.Instance);
+		Assert.Equal((int)Constants.Scene.Title, Application.loadedLevel);
+		Assert.False(GameProgression.Instance.IsLevelLocked(0, 0));
+		Assert.Equal(!debugBuild, GameProgression.Instance.IsLevelLocked(3, 12));
+		Assert.Equal(debugBuild, manager.GetEquipped("armor"));
+	}
+
+	[Fact]
+	public void SavedGameRestored()
+	{
+		InventoryManager first = Boot();
+		first.SetLevelCompleted(6, true);
+		first.SetCloudEnabled(true);
+		AchievementUnlocker.Instance.UnlockDavyJonesLocker();
+		first.Save();
+
+		NextStart();
+		Device device = Install();
+		InventoryManager manager = Boot();
+		Assert.True(manager.GetLevelCompleted(6) && !GameProgression.Instance.IsLevelLocked(0, 1));
+		Assert.Equal(new[] { "davy_jones_locker 100", "cloud True" }, device.Calls);
+		Assert.Equal((int)Constants.Scene.Title, Application.loadedLevel);
+	}
+
 	[Fact]
 	public void ExternalCallsKept()
 	{
@@ -269,7 +300,17 @@ public class SaveGameTests : GameTest
 		Assert.Equal(new object[] { 0, 1, 2, 0 }, saved);
 		debug.AddNotes();
 		Assert.Equal(1000, manager.GetWallet());
+		debug.UnlockAllLevels();
+		Assert.False(GameProgression.Instance.IsLevelLocked(3, 12));
 		Engine.Step();
 		Assert.False(debug);
+
+		GameProgression.Instance.GoToLevel(0, 4);
+		Engine.Run(1f);
+		new GameObject("Debug Controller").AddComponent<DebugController>().BeatLevel();
+		Engine.Run(1f);
+		Assert.True(manager.GetLevelCompleted(10) && manager.GetLevelSecret(10) && manager.GetLevelCoinsCollected(10));
+		Assert.Equal(new[] { 100, 3 }, new[] { manager.GetLevelScore(10), manager.GetLevelRank(10) });
+		Assert.Equal(11, Application.loadedLevel);
 	}
 }
