@@ -108,4 +108,122 @@ public class InputTests : GameTest
 		Finger(100, 100, TouchPhase.Began);
 		Assert.Equal(E.None, Im.GetKeyStatus(K.Button1));
 	}
+
+	static LevelSelectButton Piece(int index, float z, Constants.Layers layer)
+	{
+		var piece = Box("Piece", z, layer).gameObject.AddComponent<LevelSelectButton>();
+		piece.index = index;
+		return piece;
+	}
+
+	[Theory]
+	[InlineData(10, Constants.Layers.TriggerTouch, 6)]
+	[InlineData(10, Constants.Layers.Default, 0)]
+	[InlineData(150, Constants.Layers.TriggerTouch, 0)]
+	public void TouchPicksNearestPieceAndStartsItsLevel(float z, Constants.Layers layer, int scene)
+	{
+		GameProgression.Instance.NewGame();
+		Cam();
+		Make<TouchController>("TouchController");
+		Make<Picker>("Picker");
+		var shelf = new GameObject("Sprites");
+		shelf.SetActive(false);
+		var sprites = shelf.AddComponent<LevelSelectSprites>();
+		sprites.spriteMan = shelf.AddComponent<SpriteManager>();
+		sprites.sprites = new SpriteDefinition[0];
+		shelf.SetActive(true);
+		var controller = Make<LevelSelectController>("Level Select Controller");
+		controller.books = new LevelBook[0];
+		controller.levelSelectSprites = sprites;
+		Piece(1, z + 10, Constants.Layers.TriggerTouch);
+		Piece(0, z, layer);
+		Engine.Step();
+		Finger(400, 240, TouchPhase.Began);
+		Engine.Run(1);
+		Assert.Equal(scene, Application.loadedLevel);
+	}
+
+	[Fact]
+	public void TouchOrbitTurnsAndZooms()
+	{
+		Make<TouchController>("TouchController");
+		var orbit = Make<TouchOrbit>("Orbit", 0, 2, 10);
+		orbit.lookAt = new GameObject("Centre").transform;
+		orbit.rotationSpeed = 1;
+		orbit.zoomSpeed = 10;
+		orbit.minRadius = 5;
+		orbit.maxRadius = 20;
+		Finger(400, 240, TouchPhase.Began);
+		Finger(300, 260, TouchPhase.Moved);
+		var p = orbit.transform.position;
+		Assert.Equal(Mathf.Sin(-2) * 6, p.x, 3);
+		Assert.Equal(Mathf.Cos(-2) * 6, p.z, 3);
+		Finger(300, 400, TouchPhase.Moved);
+		p = orbit.transform.position;
+		Assert.Equal(5, new Vector2(p.x, p.z).magnitude, 3);
+	}
+
+	[Fact]
+	public void DoorDragsWithinBoundsAndLeverToggles()
+	{
+		Application.isEditor = true;
+		Cam();
+		Make<TouchController>("TouchController");
+		Make<Picker>("Picker");
+		var door = Box("Door", 10).gameObject.AddComponent<DoorControl>();
+		door.dragSpeed = 0.1f;
+		door.maxOffset = new Vector2(2, 10);
+		var body = door.gameObject.AddComponent<Rigidbody>();
+		body.useGravity = false;
+		var lever = Box("Lever", 10);
+		lever.transform.position = new Vector3(-3, 0, 10);
+		var toggle = lever.gameObject.AddComponent<TouchToggle>();
+		var lamp = toggle.target = new GameObject("Lamp");
+		var emitter = lamp.AddComponent<ParticleEmitter>();
+		lamp.AddComponent<ParticleToggle>().emitters = new[] { emitter };
+		Mouse(400, 240, true);
+		Assert.False(body.useGravity);
+		Mouse(450, 300, true);
+		Assert.Equal(new Vector3(2, 6, 10), door.transform.position);
+		Mouse(450, 300, false);
+		Engine.Step();
+		Assert.True(door.transform.position.y < 6);
+		Mouse(275, 240, true);
+		Mouse(275, 240, false);
+		Assert.False(emitter.emit);
+	}
+
+	[Fact]
+	public void ElasticPanesSnapClickAndStep()
+	{
+		var cam = Cam();
+		Make<TouchController>("TouchController");
+		var drag = Make<ElasticDragControl>("Panes");
+		drag.panes = new[] { new GameObject("Pane 0").transform, new GameObject("Pane 1").transform };
+		drag.panes[1].position = new Vector3(10, 0, 0);
+		drag.tensionLengthPercent = 0.3f;
+		drag.clickRadiusPercent = 0.1f;
+		drag.invalidSnapOffset = 10;
+		drag.clickKey = Constants.ActionKeyMap.Card;
+		var card = Constants.ActionToKey(Constants.ActionKeyMap.Card);
+		Finger(600, 240, TouchPhase.Began);
+		Finger(200, 240, TouchPhase.Moved);
+		Assert.Equal(5, cam.transform.position.x, 3);
+		Finger(200, 240, TouchPhase.Ended);
+		Engine.Run(1);
+		Assert.Equal(10, cam.transform.position.x, 1);
+		Finger(400, 240, TouchPhase.Began);
+		Finger(400, 240, TouchPhase.Ended);
+		Assert.True(Im.GetTriggered(card));
+		Finger(400, 240, TouchPhase.Ended);
+		Assert.Equal(E.Released, Im.GetKeyStatus(card));
+		Input.SetAxis("Horizontal", -1);
+		Engine.Run(1);
+		Assert.Equal(0, cam.transform.position.x, 1);
+		Input.SetAxis("Horizontal", 0);
+		Engine.Step();
+		Input.SetAxis("Horizontal", 1);
+		Engine.Run(1);
+		Assert.Equal(10, cam.transform.position.x, 1);
+	}
 }
