@@ -12,6 +12,7 @@ public class AchievementTests : GameTest
 		public override void SetAchievementProgress(string name, float progress, bool silent) { Calls.Add(name + " " + progress + (silent ? " silent" : "")); }
 		public override void ShowAchievementDetails(string name, bool hidden) { Calls.Add("show " + name + (hidden ? " hidden" : "")); }
 		public override void HideAchievementDetails() { Calls.Add("hide"); }
+		public override void LoadAchievements() { Calls.Add("load"); }
 		public override void WriteInventory(string inventory) { Save = inventory; }
 		public override string GetInventory() { return Save; }
 	}
@@ -73,5 +74,55 @@ public class AchievementTests : GameTest
 		second.SendMessage("HitComplete", false);
 		Engine.Step();
 		Assert.Equal(100f, Status("cockatrice_hunter"));
+	}
+
+	[Fact]
+	public void ValidationAtStartAndOnSync()
+	{
+		InventoryManager.Instance.SetAchievementStatus("rank_s", 100);
+		InventoryManager.Instance.Save();
+		InventoryManager.Instance.Reset();
+		new GameObject("Startup").AddComponent<Startup>();
+		Engine.Step();
+		Assert.Equal(new[] { "rank_s 100 silent" }, platform.Calls);
+		platform.Calls.Clear();
+		new GameObject("Game Flow Controller").AddComponent<GameFlowController>().SendMessage("SyncWithPlatformExternal");
+		Assert.Equal(new[] { "rank_s 100 silent" }, platform.Calls);
+	}
+
+	static void Back()
+	{
+		Input.SetButton("Back", true);
+		Engine.Step();
+		Input.SetButton("Back", false);
+		Engine.Step();
+	}
+
+	[Theory]
+	[InlineData(false, "show davy_jones_locker hidden")]
+	[InlineData(true, "show davy_jones_locker")]
+	public void ScreenShowsDetailsAndGoesBack(bool earned, string shown)
+	{
+		if (earned)
+			AchievementUnlocker.Instance.UnlockDavyJonesLocker();
+		platform.Calls.Clear();
+		var cam = new GameObject("Camera").AddComponent<Camera>();
+		cam.tag = "MainCamera";
+		new GameObject("TouchController").AddComponent<TouchController>();
+		new GameObject("Picker").AddComponent<Picker>();
+		new GameObject("Achievements Controller").AddComponent<AchievementsController>();
+		var button = new GameObject("Locker").AddComponent<BoxCollider>();
+		button.transform.position = new Vector3(0, 0, 10);
+		button.gameObject.layer = (int)Constants.Layers.TriggerTouch;
+		button.gameObject.AddComponent<AchievementButton>().achievementIdentifier = "davy_jones_locker";
+		Engine.Step();
+		Input.SetTouches(new Touch { position = new Vector2(400, 240), phase = TouchPhase.Began });
+		Engine.Step();
+		Input.SetTouches();
+		Back();
+		Assert.Equal(new[] { "load", shown, "hide" }, platform.Calls);
+		Back();
+		Engine.Run(1);
+		Assert.Equal((int)Constants.Scene.Title, Application.loadedLevel);
 	}
 }
