@@ -66,12 +66,16 @@ public class AchievementTests : GameTest
 	public void CockatricesAllKilled()
 	{
 		var first = Cockatrice();
-		var second = Cockatrice();
+		Cockatrice();
 		Engine.Step();
 		first.SendMessage("HitComplete", false);
 		Engine.Step();
 		Assert.Equal(0f, Status("cockatrice_hunter"));
-		second.SendMessage("HitComplete", false);
+		GameProgression.Instance.ResetLevel();
+		Engine.Run(0.5f);
+		var again = Cockatrice();
+		Engine.Step();
+		again.SendMessage("HitComplete", false);
 		Engine.Step();
 		Assert.Equal(100f, Status("cockatrice_hunter"));
 	}
