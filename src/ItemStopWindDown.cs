@@ -37,5 +37,8 @@ public class ItemStopWindDown : MonoBehaviour {
 	
 	void Shutdown() {
 		motion = null;
+		if (inventory) {
+			inventory.WindDownEnabled = windInitialValue;
+		}
 	}
 }
