@@ -72,7 +72,7 @@ public class KnightMotion : MonoBehaviour
 		Vector3 velocity = rigidbody.velocity;
 
 		// The ray reaches a little below the feet so a knight standing on the ground keeps finding it
-		RaycastHit groundHit;
+		RaycastHit groundHit = new RaycastHit();
 		bool grounded = velocity.y <= 0 && Physics.Raycast(transform.position, -Vector3.up, out groundHit, groundDistance * 1.2f, solid);
 		if (grounded)
 		{
