@@ -27,6 +27,17 @@ public class KnightTests : GameTest
 		return box;
 	}
 
+	// A prefab: an active object under an inactive holder, so it never runs itself
+	static GameObject Prefab(string name, string path = null)
+	{
+		var holder = GameObject.Find("Prefabs") ?? new GameObject("Prefabs");
+		holder.SetActive(false);
+		var go = new GameObject(name);
+		go.transform.parent = holder.transform;
+		if (path != null) Engine.RegisterResource(path, go);
+		return go;
+	}
+
 	// A component set up as a scene holds it, before its Awake
 	static T Add<T>(GameObject go, Action<T> set) where T : Component
 	{
@@ -114,5 +125,64 @@ public class KnightTests : GameTest
 		Engine.Run(0.06f);
 		Assert.Equal(style, motion.Style);
 		Assert.Equal(facing, player.transform.right.x, 3);
+	}
+
+	// Sword, shield and body contacts, and what the enemy is told (its dealt-hit effect, or its death)
+	[Theory]
+	[InlineData(HitType.Enemy, -1, 0, true)]
+	[InlineData(HitType.Enemy, 1, 0, false)]
+	[InlineData(HitType.Normal, 1, 0, true)]
+	[InlineData(HitType.Normal, 1, 1, false)]
+	[InlineData(HitType.Normal, 3, 2, false)]
+	[InlineData(HitType.ShieldBlockable, 3, 0, false)]
+	[InlineData(HitType.ShieldBlockable, 1, 1, true)]
+	[InlineData(HitType.KillInstantly, 1, 1, true)]
+	public void Hits(HitType type, int move, int touched, bool dies)
+	{
+		Level(sword: true, shield: true);
+		var enemy = Obj("Enemy", 1, 1.5f, Constants.Layers.Enemy);
+		Box(enemy, 1, 1);
+		enemy.AddComponent<Rigidbody>().velocity = new Vector3(0, -3, 0);
+		var dealt = Prefab("Dealt");
+		Add<Enemy>(enemy, e => e.enemyDealtHitEffect = dealt);
+		Add<HitObject>(enemy, h => h.hitType = type);
+		Press(move);
+		Engine.Run(0.06f);
+		Collider[] touch = { player.collider, motion.swordVolume.collider, motion.shieldUpVolume.collider };
+		enemy.SendMessage("OnTriggerEnter", touch[touched]);
+		Engine.Step();
+		Assert.Equal(dies, motion.Style == Style.Death);
+		Assert.Equal(dies, enemy != null);
+		Assert.Equal(dies, GameObject.Find("Dealt(Clone)") != null);
+	}
+
+	HitObject Hazard(HitType type)
+	{
+		var hazard = Obj("Hazard", 0, 0);
+		Box(hazard, 1, 1);
+		return Add<HitObject>(hazard, h => h.hitType = type);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void WearableAbsorbsHits(bool singleUse)
+	{
+		var helmet = Prefab("Helmet", "Items/DivingHelmet").AddComponent<ItemTakeHitWearable>();
+		helmet.hitType = new[] { HitType.Water, HitType.Pit };
+		helmet.singleUse = singleUse;
+		InventoryManager.Instance.SetOwned("divingHelmet", true);
+		Level();
+		Engine.Step();
+		Assert.Equal(1, inv.attachPoints[0].childCount);
+		var water = Hazard(HitType.Water);
+		water.OnTriggerEnter(player.collider);
+		Engine.Step();
+		Assert.Equal(Style.Run, motion.Style);
+		Assert.Equal(singleUse ? 0 : 1, inv.attachPoints[0].childCount);
+		water.OnTriggerEnter(player.collider);
+		Assert.Equal(singleUse ? Style.Death : Style.Run, motion.Style);
+		Hazard(HitType.Enemy).OnTriggerEnter(player.collider);
+		Assert.Equal(Style.Death, motion.Style);
 	}
 }
