@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using Style = KnightMotion.MovementStyle;
@@ -60,6 +61,8 @@ public class KnightTests : GameTest
 		Box(player, 1, 1);
 		player.AddComponent<Rigidbody>();
 		inv = player.AddComponent<KnightInventory>();
+		inv.windDownTime = 1;
+		inv.actionTimeBonus = 0.5f;
 		inv.attachPoints = new Transform[4];
 		for (int i = 0; i < 4; i++)
 			inv.attachPoints[i] = Obj("Attach" + i, 0, 1, 0, player.transform).transform;
@@ -184,5 +187,110 @@ public class KnightTests : GameTest
 		Assert.Equal(singleUse ? Style.Death : Style.Run, motion.Style);
 		Hazard(HitType.Enemy).OnTriggerEnter(player.collider);
 		Assert.Equal(Style.Death, motion.Style);
+	}
+
+	class Tools : PlatformTools
+	{
+		public bool onScreen = true;
+		public int[] results;
+		public override bool ShowOnScreenButtons() { return onScreen; }
+		public override void ShowResults(int a, int b, int c, int d, int e, int f, int g, int h, int i, int j)
+		{
+			results = new[] { a, b, c, d, e, f, g, h, i, j };
+		}
+	}
+
+	static Tools Platform()
+	{
+		var tools = new Tools();
+		typeof(PlatformTools).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, tools);
+		return tools;
+	}
+
+	static HUD Hud()
+	{
+		var go = new GameObject("HUD");
+		go.SetActive(false);
+		var hud = go.AddComponent<HUD>();
+		hud.spriteMan = go.AddComponent<SpriteManager>();
+		hud.spriteMan.material = new Material { mainTexture = new Texture2D(64, 64) };
+		hud.sprites = new SpriteDefinition[4];
+		for (int i = 0; i < 4; i++)
+			hud.sprites[i] = new SpriteDefinition { position = Obj("Button" + i, 100 * i, 40, 0, go.transform), width = 40, height = 40,
+				animation = new SpriteDefinition.SpriteAnimation { frames = new[] { new SpriteDefinition.AnimationFrame { width = 8, height = 8 } } } };
+		hud.resultsButtons = new[] { Obj("Next", 700, 40, 0, go.transform) };
+		go.SetActive(true);
+		return hud;
+	}
+
+	Collectible Pickup(HitType type, string tag = "Untagged")
+	{
+		var go = Obj(type.ToString(), 5, 1, Constants.Layers.TriggerPlayer);
+		go.tag = tag;
+		Box(go, 0.5f, 0.5f);
+		go.AddComponent<Rigidbody>().isKinematic = true;
+		return Add<Collectible>(go, c => c.hitType = type);
+	}
+
+	[Theory]
+	[InlineData(true)]
+	[InlineData(false)]
+	public void HudShowsAllowedButtons(bool onScreen)
+	{
+		Platform().onScreen = onScreen;
+		Level(jump: true, shield: true);
+		HUD hud = Hud();
+		Engine.Step();
+		bool[] shown = Array.ConvertAll(hud.sprites, s => s.Visible);
+		Assert.Equal(new[] { onScreen, false, false, onScreen }, shown);
+		Assert.False(hud.resultsButtons[0].activeSelf);
+	}
+
+	[Fact]
+	public void WindDownTime()
+	{
+		Application.loadedLevel = (int)Constants.Scene.FirstLevel;
+		Level(sword: true, windDown: true);
+		Add<GameFlowController>(Obj("Game Flow Controller", 0, 0, 0, Obj("CommonControllers", 0, 0).transform), f => { });
+		Engine.Run(0.8f);
+		var enemy = Hazard(HitType.Enemy);
+		Press(1);
+		Engine.Run(0.06f);
+		enemy.OnTriggerEnter(motion.swordVolume.collider);
+		Engine.Run(0.4f);
+		Assert.False(inv.TimeOver);
+		Pickup(HitType.WindUpKey).OnTriggerEnter(player.collider);
+		Engine.Run(0.8f);
+		Assert.False(inv.TimeOver);
+		Assert.Equal(1f, Time.timeScale);
+		Engine.Run(0.4f);
+		Assert.True(inv.TimeOver);
+		Assert.Equal(0f, Time.timeScale);
+	}
+
+	[Fact]
+	public void CoinsAndSecretScoredAtLevelEnd()
+	{
+		Tools tools = Platform();
+		Application.loadedLevel = (int)Constants.Scene.FirstLevel;
+		Level();
+		HUD hud = Hud();
+		Collectible[] coins = { Pickup(HitType.Coin, "Coin"), Pickup(HitType.Coin, "Coin"), Pickup(HitType.Coin, "Coin") };
+		Collectible secret = Pickup(HitType.Secret);
+		var end = Obj("Level End", 50, 0);
+		Box(end, 1, 1);
+		end.AddComponent<LevelEnd>();
+		Engine.Step();
+		coins[0].OnTriggerEnter(player.collider);
+		coins[1].OnTriggerEnter(player.collider);
+		secret.OnTriggerEnter(player.collider);
+		Engine.Step();
+		Assert.Null(GameObject.Find("Secret"));
+		Assert.Equal(2, inv.CoinCount);
+		end.SendMessage("OnTriggerEnter", player.collider);
+		Engine.Run(0.1f);
+		Assert.Equal(new[] { 10, 40, 2, 3, 10, 60, 0, 0, (int)GameProgression.Rank.B, 0 }, tools.results);
+		Assert.True(hud.resultsButtons[0].activeSelf);
+		Assert.False(hud.sprites[0].Visible);
 	}
 }
