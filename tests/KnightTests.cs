@@ -293,4 +293,55 @@ public class KnightTests : GameTest
 		Assert.True(hud.resultsButtons[0].activeSelf);
 		Assert.False(hud.sprites[0].Visible);
 	}
+
+	// Nested objects along a path, each with the given components; returns the last
+	static GameObject Path(string path, params Type[] components)
+	{
+		Transform parent = null;
+		foreach (string name in path.Split('/'))
+		{
+			Transform t = parent == null ? GameObject.Find(name)?.transform : parent.Find(name);
+			parent = t ?? Obj(name, 0, 0, 0, parent).transform;
+		}
+		foreach (Type c in components) parent.gameObject.AddComponent(c);
+		return parent.gameObject;
+	}
+
+	static Animation Clip(GameObject go, string name)
+	{
+		go.animation.clip = new AnimationClip(name, 0.1f);
+		go.animation.AddClip(go.animation.clip, name);
+		return go.animation;
+	}
+
+	[Fact]
+	public void TutorialSnapsKnightAndPointsAtUnlockedButton()
+	{
+		Application.loadedLevel = (int)Constants.Scene.FirstLevel;
+		Level();
+		HUD hud = Hud();
+		GameObject popup = Path("TutorialPopup/Position/Size/tutorial", typeof(Animation));
+		Clip(popup, "enter");
+		Clip(popup, "exit");
+		Path("TutorialPopup/Position/Size/tutorial/tutorial_image", typeof(MeshRenderer));
+		Clip(Path("TutorialPopup/Finger Position/FingerOffset/FingerSize/HUDfinger", typeof(Animation)), "point");
+		var tutorial = Add<TutorialController>(Obj("Tutorial", 0, 0, 0, Obj("Sword Tutorial", 0, 0).transform), t =>
+		{
+			t.popupMaterial = new Material();
+			t.popupTopic = TutorialController.Topic.Sword;
+			t.snapPosition = Obj("Snap", 3, 0.5f).transform;
+		});
+		Engine.Run(0.1f);
+		Assert.False(hud.sprites[1].Visible);
+		tutorial.SendMessage("Activate");
+		Engine.Run(0.3f);
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(new Vector3(3, 0.5f, 0), player.transform.position);
+		Assert.True(hud.sprites[1].Visible);
+		Assert.Equal(hud.GetSpritePosition(HUD.HudSpriteIndex.AttackButton), GameObject.Find("TutorialPopup/Finger Position").transform.position);
+		Press(1);
+		Engine.Run(0.3f);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal(Attack.Sword, motion.Attack);
+	}
 }
