@@ -344,4 +344,88 @@ public class KnightTests : GameTest
 		Assert.Equal(1f, Time.timeScale);
 		Assert.Equal(Attack.Sword, motion.Attack);
 	}
+
+	// Equips prefab items as the store leaves them, one per attach point: head, body, weapon, shield
+	static T Item<T>(string name, string path) where T : Component
+	{
+		InventoryManager.Instance.SetOwned(name, true);
+		return Prefab(path, "Items/" + path).AddComponent<T>();
+	}
+
+	[Fact]
+	public void EquipmentWornAndTakenOff()
+	{
+		Application.loadedLevel = (int)Constants.Scene.FirstLevel;
+		Item<ItemStopWindDown>("divingHelmet", "DivingHelmet");
+		Item<ItemTimeScale>("armor", "Armor").timeScale = 0.5f;
+		var gun = Item<ItemShootProjectile>("fireSword", "FireSword");
+		gun.attack = Attack.Sword;
+		gun.velocity = new Vector3(10, 0, 0);
+		gun.projectile = Prefab("Bolt");
+		gun.projectile.AddComponent<Rigidbody>().useGravity = false;
+		Item<ItemCoinMagnetShield>("magnetShield", "MagnetShield").radius = 3;
+		Level(sword: true, shield: true, windDown: true);
+		Add<GameFlowController>(Obj("Game Flow Controller", 0, 0), f => { });
+		Engine.Run(0.1f);
+		Assert.All(inv.attachPoints, t => Assert.Equal(1, t.childCount));
+		Assert.Equal(0.5f, Time.timeScale);
+		Assert.False(inv.WindDownEnabled);
+		Press(1);
+		Engine.Run(0.06f);
+		Assert.Equal(10, GameObject.Find("Bolt(Clone)").rigidbody.velocity.x);
+		var coin = Pickup(HitType.Coin).gameObject;
+		coin.transform.position = player.transform.position + new Vector3(2, 1, 0);
+		coin.AddComponent<TargetSeeker>().seekTime = 0.1f;
+		Press(3);
+		Engine.Run(0.3f);
+		Assert.True(Vector3.Distance(coin.transform.position, player.transform.position) < 0.5f);
+		foreach (string name in new[] { "divingHelmet", "armor", "fireSword", "magnetShield" })
+			InventoryManager.Instance.SetOwned(name, false);
+		inv.InventoryChanged();
+		Engine.Step();
+		Assert.All(inv.attachPoints, t => Assert.Equal(0, t.childCount));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(inv.WindDownEnabled);
+	}
+
+	class Probe : MonoBehaviour
+	{
+		public bool activated;
+		void Activate(bool on) { activated = on; }
+	}
+
+	[Fact]
+	public void ItemsFreezeActivateAndJumble()
+	{
+		var radius = Item<ItemActivateRadius>("divingHelmet", "DivingHelmet");
+		radius.radius = 3;
+		radius.layer = Constants.Layers.Enemy;
+		radius.requireMovementStyle = true;
+		radius.style = Style.Slide;
+		var freeze = Item<ItemFreezeEnemies>("fireSword", "FireSword");
+		freeze.distance = 3;
+		freeze.layer = Constants.Layers.Enemy;
+		freeze.requireAttack = true;
+		freeze.attack = Attack.Sword;
+		var clip = new AudioClip("clang", 1);
+		Item<ItemJumbleSounds>("armor", "Armor").soundBank = new[] { clip };
+		var enemy = Obj("Enemy", 2.5f, 0.5f, Constants.Layers.Enemy);
+		Box(enemy, 1, 1);
+		enemy.AddComponent<MeshRenderer>();
+		var probe = enemy.AddComponent<Probe>();
+		Level(sword: true, slide: true);
+		var animations = Add<KnightAnimation>(player, a => a.animations = new[] {
+			new KnightAnimation.AnimationData { style = Style.Death, sound = new AudioClip("step", 1) } }).animations;
+		enemy.AddComponent<Enemy>();
+		Engine.Run(0.06f);
+		Assert.Same(clip, animations[0].sound);
+		Assert.False(probe.activated);
+		Press(2);
+		Engine.Run(0.06f);
+		Assert.True(probe.activated);
+		Assert.NotNull(enemy.GetComponent<Enemy>());
+		Press(1);
+		Engine.Run(0.06f);
+		Assert.Null(enemy.GetComponent<Enemy>());
+	}
 }
