@@ -29,15 +29,43 @@ public class AchievementTests : GameTest
 		return InventoryManager.Instance.GetAchievementStatus(name);
 	}
 
+	static GameObject Child(string name, GameObject parent)
+	{
+		var go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		return go;
+	}
+
 	[Fact]
 	public void LevelResultsRaiseAndKeep()
 	{
-		AchievementUnlocker.Instance.LevelCompleted(1, 12, 20, true, GameProgression.Rank.S);
-		InventoryManager.Instance.Save();
+		Application.loadedLevel = (int)Constants.Scene.FirstLevel + 25;
+		var knight = new GameObject("RunningKnight");
+		knight.tag = "Player";
+		knight.AddComponent<KnightInventory>().attachPoints = new Transform[0];
+		var hud = new GameObject("HUD");
+		hud.SetActive(false);
+		var hudComponent = hud.AddComponent<HUD>();
+		hudComponent.spriteMan = hud.AddComponent<SpriteManager>();
+		hudComponent.spriteMan.material = new Material { mainTexture = new Texture2D(8, 8) };
+		hudComponent.sprites = new SpriteDefinition[4];
+		for (int i = 0; i < 4; i++)
+			hudComponent.sprites[i] = new SpriteDefinition { position = Child("Button", hud), animation = new SpriteDefinition.SpriteAnimation { frames = new[] { new SpriteDefinition.AnimationFrame() } } };
+		hudComponent.resultsButtons = new GameObject[0];
+		hud.SetActive(true);
+		new GameObject("Coin").tag = "Coin";
+		var end = new GameObject("Level End").AddComponent<BoxCollider>();
+		end.gameObject.AddComponent<LevelEnd>();
+		Engine.Step();
+		knight.SendMessage("ReceivedHit", HitRecord.HitType.Coin);
+		knight.SendMessage("ReceivedHit", HitRecord.HitType.Secret);
+		end.SendMessage("OnTriggerEnter", knight.AddComponent<BoxCollider>());
+		Engine.Run(0.1f);
 		Assert.Equal(new[] { "world_1_progress 100", "rank_s 100", "secret_found 100" }, platform.Calls);
 		platform.Calls.Clear();
 		AchievementUnlocker.Instance.LevelCompleted(1, 3, 0, false, GameProgression.Rank.C);
 		Assert.Empty(platform.Calls);
+		InventoryManager.Instance.Reset();
 		InventoryManager.Instance.DeserializeInventory(platform.Save);
 		Assert.Equal(100f, Status("world_1_progress"));
 	}

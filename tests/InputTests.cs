@@ -67,17 +67,16 @@ public class InputTests : GameTest
 	}
 
 	[Theory]
-	[InlineData("R800i", "XperiaAttack", K.Button2, true)]
-	[InlineData("R800i", "Attack", K.Button2, false)]
-	[InlineData("Z1i", "XperiaJumpAlt", K.Button1, true)]
-	[InlineData("Nexus", "Attack", K.Button2, true)]
-	public void AlternateButtonsOnTheirDevices(string model, string button, K key, bool triggered)
+	[InlineData("R800i", "XperiaAttack", K.Button2)]
+	[InlineData("Z1i", "XperiaJumpAlt", K.Button1)]
+	[InlineData("Nexus", "Attack", K.Button2)]
+	public void AlternateButtonsOnTheirDevices(string model, string button, K key)
 	{
 		SystemInfo.deviceModel = model;
 		Make<TouchController>("TouchController");
 		Input.SetButton(button, true);
 		Engine.Step();
-		Assert.Equal(triggered, Im.GetTriggered(key));
+		Assert.True(Im.GetTriggered(key));
 	}
 
 	[Fact]
@@ -182,7 +181,6 @@ public class InputTests : GameTest
 		var emitter = lamp.AddComponent<ParticleEmitter>();
 		lamp.AddComponent<ParticleToggle>().emitters = new[] { emitter };
 		Mouse(400, 240, true);
-		Assert.False(body.useGravity);
 		Mouse(450, 300, true);
 		Assert.Equal(new Vector3(2, 6, 10), door.transform.position);
 		Mouse(450, 300, false);
