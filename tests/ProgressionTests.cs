@@ -1,0 +1,187 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+using KE = InputManager.KeyEventType;
+
+public class ProgressionTests : GameTest
+{
+	class Platform : PlatformTools
+	{
+		public string log = "";
+		public override void ShowItemRequiredDialog(string item) { log += "required " + item + ";"; }
+		public override void ShowSpecialItemDialog(int world) { log += "special " + world + ";"; }
+		public override void ShowAwardItemDialog(string item, bool store) { log += "award " + item + ";"; }
+		public override void ShowEndingView() { log += "ending;"; }
+		public override void ShowResults(int bonus, int coinPoints, int coins, int total, int secret, int score, int record, int wallet, int rank, int extra) { log += "results " + score + " " + rank + ";"; }
+		public override void WriteInventory(string inventory) { log += "write;"; }
+		public override void UpdateInventory(string inventory) { log += "update;"; }
+		public override void ShowStore() { log += "store;"; }
+		public override void HideStore() { log += "hide;"; }
+		public override void ExitStore() { log += "exit;"; }
+	}
+
+	static GameProgression P { get { return GameProgression.Instance; } }
+	static InventoryManager Inv { get { return InventoryManager.Instance; } }
+	Platform platform = new Platform();
+	AudioMixer mixer;
+
+	public ProgressionTests()
+	{
+		typeof(PlatformTools).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, platform);
+	}
+
+	/// <summary>An object holding T whose fields are set before its Awake, as a scene holds it.</summary>
+	static T Add<T>(string name, Action<T> set = null) where T : Component
+	{
+		var g = new GameObject(name);
+		g.SetActive(false);
+		T c = g.AddComponent<T>();
+		set?.Invoke(c);
+		g.SetActive(true);
+		return c;
+	}
+
+	static AudioClip Clip(string name)
+	{
+		var clip = new AudioClip(name, 0.5f);
+		Engine.RegisterResource(name, clip);
+		return clip;
+	}
+
+	/// <summary>The persistent objects of the first scene: music, the iris camera and UI sounds.</summary>
+	void Persistent()
+	{
+		Add<MusicController>("Music Controller", m => {
+			GameObject g = m.gameObject;
+			g.AddComponent<PersistentObject>();
+			mixer = m.mixer = g.AddComponent<AudioMixer>();
+			mixer.loopingChannel1 = g.AddComponent<AudioSource>();
+			mixer.loopingChannel2 = g.AddComponent<AudioSource>();
+			foreach (FieldInfo f in typeof(MusicController).GetFields().Where(f => f.FieldType == typeof(string)))
+				f.SetValue(m, Clip(f.Name).name);
+			m.musicEnabled = true;
+		});
+		Add<CameraTransitionController>("TransitionCamera", t => {
+			t.gameObject.AddComponent<Camera>();
+			t.irisGeometry = new GameObject("iris");
+			t.irisGeometry.transform.parent = t.transform;
+			t.zoomTime = 0.2f;
+		});
+		Add<UISoundPlayer>("UISoundPlayer", u => {
+			u.gameObject.AddComponent<PersistentObject>();
+			u.gameObject.AddComponent<AudioSource>();
+			u.confirmSound = Clip("confirm");
+			u.buzzerSound = Clip("buzzer");
+			u.cancelSound = Clip("cancel");
+		});
+	}
+
+	/// <summary>Scene, then the channel and clip of the music playing once a move and its fade end.</summary>
+	string Go(Action move)
+	{
+		move();
+		Engine.Run(1.5f);
+		AudioSource[] channels = { mixer.loopingChannel1, mixer.loopingChannel2 };
+		int i = Array.FindIndex(channels, c => c.isPlaying);
+		return Application.loadedLevel + ":" + (i + 1) + channels[i].clip.name;
+	}
+
+	/// <summary>One frame in which a key or touch is reported, as TouchController reports it.</summary>
+	static void Send(int key, KE type = KE.Triggered)
+	{
+		InputManager input = InputManager.Instance;
+		input.NextFrame();
+		if (key < 0)
+			input.RecordTouch(Vector2.zero, type);
+		else
+			input.KeyEvent((InputManager.KeyType)key, type);
+		Engine.Step();
+		input.NextFrame();
+	}
+
+	static void Load(int world, int level)
+	{
+		Application.LoadLevel(6 + world * 13 + level);
+		Engine.Step();
+	}
+
+	[Fact]
+	public void NavigationLoadsScenesWithTheirMusic()
+	{
+		Persistent();
+		Engine.LevelLoaded += level => {
+			if (level >= 6) new GameObject("wall").tag = "StaticBackground";
+		};
+		P.NewGame();
+		Assert.Equal("1:1menuMusic", Go(P.GoToTitle));
+		P.GoToLevelSelect();
+		Engine.Step();
+		Assert.True(P.LoadInProgress() && Application.loadedLevel == 1);
+		Assert.Equal("2:1menuMusic", Go(() => { }));
+		Assert.False(GameObject.Find("TransitionCamera"));
+		Assert.Equal("6:2world1Music", Go(() => P.GoToLevel(0, 0)));
+		Assert.NotNull(GameObject.Find("staticRoot/wall"));
+		Assert.True(P.IsGameRunning());
+		Assert.Equal("7:2world1Music", Go(P.GoToNextLevel));
+		Assert.Equal("3:1storeMusic", Go(P.GoToStore));
+		Assert.Equal("7:2world1Music", Go(P.GoToPreviousLevel));
+		Time.timeScale = 0f;
+		Assert.Equal("7:2world1Music", Go(P.ResetLevel));
+		Assert.Equal(1f, Time.timeScale);
+		Assert.Equal("30:1bossMusic", Go(() => P.GoToLevel(1, 11)));
+		Assert.Equal("31:2bossMusic", Go(P.GoToNextLevel));
+		Assert.Equal("48:2underwaterMusic", Go(() => P.GoToLevel(3, 3)));
+		Assert.Equal(3, P.CurrentWorld);
+		Assert.Equal("57:2bossMusic", Go(() => P.GoToLevel(3, 12)));
+		Assert.Equal("2:1menuMusic", Go(P.GoToNextLevel));
+	}
+
+	[Fact]
+	public void CompleteLevelKeepsTheBest()
+	{
+		P.NewGame();
+		Load(0, 0);
+		P.CompleteLevel(true, false, 70, GameProgression.Rank.A);
+		P.CompleteLevel(false, true, 50, GameProgression.Rank.C);
+		Assert.True(P.IsLevelCompleted(0, 0) && P.AreLevelCoinsCollected(0, 0) && P.IsLevelSecretCollected(0, 0));
+		Assert.Equal(GameProgression.Rank.A, P.GetLevelRank(0, 0));
+		Assert.Equal(70, Inv.GetLevelScore(6));
+		Assert.Equal(70, Inv.GetWallet());
+		P.CompleteLevel(false, false, 100, GameProgression.Rank.S);
+		Assert.Equal(GameProgression.Rank.S, P.GetLevelRank(0, 0));
+		Assert.Equal(100, Inv.GetWallet());
+		Assert.Equal((GameProgression.Rank)(-1), P.GetLevelRank(0, 1));
+		Assert.False(P.IsLevelLocked(0, 1));
+	}
+
+	[Fact]
+	public void LevelQueriesFollowTheRules()
+	{
+		P.NewGame();
+		Assert.False(P.IsLevelLocked(0, 0));
+		Assert.True(P.IsLevelLocked(0, 2));
+		Assert.True(P.IsLevelLocked(1, 0));
+		Load(0, 11);
+		P.CompleteLevel(false, false, 10, GameProgression.Rank.C);
+		Assert.False(P.IsLevelLocked(1, 0));
+		int world, level;
+		P.GetCurrentWorldAndLevelNumber(out world, out level);
+		Assert.Equal((0, 11), (world, level));
+		Assert.True(P.IsBossLevel(17) && P.IsKnightmareLevel(18) && !P.IsBossLevel(5) && !P.IsKnightmareLevel(5));
+		Assert.True(P.IsLastLevel(3, 12) && !P.IsLastLevel(3, 11));
+		Assert.False(P.GetAllCardsCollected(0));
+		for (int i = 0; i < 13; i++)
+			Inv.SetLevelSecret(6 + i, true);
+		Assert.True(P.GetAllCardsCollected(0) && !P.GetAllCardsCollected(1));
+		Assert.False(P.OwnsSpecialItem(0));
+		Inv.SetOwned("heartsSpecial", false);
+		Assert.True(P.OwnsSpecialItem(0));
+		P.UnlockAllLevels();
+		Assert.False(P.IsLevelLocked(3, 5));
+		Application.LoadLevel(2);
+		Engine.Step();
+		Assert.True(P.GetCurrentLevelIndex() < 0 && !P.IsGameRunning());
+	}
+}
