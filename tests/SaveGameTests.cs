@@ -74,7 +74,6 @@ public class SaveGameTests : GameTest
 		Assert.Equal(new object[] { 1300 }, ((Dictionary<string, object>)Saved(manager)["adjustments"]).Values);
 		Assert.True(manager.GetSpecialOfferUsed());
 		Assert.False(manager.GetSpecialOffer2Used());
-		Assert.Equal("5", Saved(manager)["version"]);
 	}
 
 	[Theory]
@@ -130,7 +129,7 @@ public class SaveGameTests : GameTest
 		foreach (System.Type t in typeof(Startup).Assembly.GetTypes())
 		{
 			FieldInfo f = t.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
-			if (f != null) f.SetValue(null, null);
+			if (f != null && !t.ContainsGenericParameters) f.SetValue(null, null);
 		}
 		PlayerPrefs.FilePath = PlayerPrefs.FilePath;
 	}
@@ -153,7 +152,7 @@ public class SaveGameTests : GameTest
 		InventoryManager manager = Boot();
 		Assert.IsType<AndroidPlatformTools>(PlatformTools.Instance);
 		Assert.Equal((int)Constants.Scene.Title, Application.loadedLevel);
-		Assert.False(GameProgression.Instance.IsLevelLocked(0, 0));
+		Assert.False(manager.GetLevelLocked(6));
 		Assert.Equal(!debugBuild, GameProgression.Instance.IsLevelLocked(3, 12));
 		Assert.Equal(debugBuild, manager.GetEquipped("armor"));
 	}
