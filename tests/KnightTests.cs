@@ -428,4 +428,83 @@ public class KnightTests : GameTest
 		Engine.Run(0.06f);
 		Assert.Null(enemy.GetComponent<Enemy>());
 	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void AcceleratorOrStoreFreeze(bool store)
+	{
+		Level();
+		Add<KnightAccelerator>(new GameObject("Accelerator"), a => a.rate = 1);
+		if (store)
+			Add<StoreManager>(new GameObject("Store"), s => { s.sprites = new SpriteDefinition[0]; s.spriteParent = new GameObject("Sprites"); });
+		Engine.Run(1);
+		Assert.Equal(store ? 0 : 10, player.rigidbody.velocity.x, 0);
+		Assert.Equal(store ? Style.Idle : Style.Run, motion.Style);
+	}
+
+	KeyRecorder Recorder(KeyRecorder.Mode mode, string file, GameObject dust, AudioClip steps)
+	{
+		return Add<KeyRecorder>(new GameObject("Recorder " + mode), r =>
+		{
+			r.mode = mode;
+			r.filename = file;
+			r.player = player;
+			r.playerAnim = player.animation;
+			r.objectsToWatch = new GameObject[0];
+			r.spawnsToWatch = new[] { dust };
+			r.audioToWatch = new[] { steps };
+		});
+	}
+
+	[Theory]
+	[InlineData(KeyRecorder.Mode.Playback, false, true)]
+	[InlineData(KeyRecorder.Mode.ConditionalPlayback, true, true)]
+	[InlineData(KeyRecorder.Mode.ConditionalPlayback, false, false)]
+	public void RecordAndPlayBack(KeyRecorder.Mode mode, bool intro, bool plays)
+	{
+		string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString());
+		Obj("Game Camera", 0, 2).AddComponent<Camera>().tag = "MainCamera";
+		Level(jump: true);
+		var steps = new AudioClip("steps", 0.5f);
+		var dust = Prefab("Dust");
+		dust.AddComponent<Light>();
+		var mixer = Add<AudioMixer>(player, m =>
+		{
+			m.loopingChannel1 = Obj("Loop1", 0, 0, 0, player.transform).AddComponent<AudioSource>();
+			m.loopingChannel2 = Obj("Loop2", 0, 0, 0, player.transform).AddComponent<AudioSource>();
+		});
+		player.AddComponent<Animation>();
+		Clip(player, "run");
+		Clip(player, "jump");
+		Add<KnightAnimation>(player, a =>
+		{
+			a.animator = player.animation;
+			a.animations = new[] {
+				new KnightAnimation.AnimationData { name = "run", style = Style.Run, sound = steps, soundLoops = true },
+				new KnightAnimation.AnimationData { name = "jump", style = Style.Jump, spawn = dust } };
+		});
+		Recorder(KeyRecorder.Mode.Record, file, dust, steps);
+		Engine.Run(0.1f);
+		Assert.Same(steps, mixer.loopingChannel2.clip);
+		Press(0);
+		Engine.Run(0.2f);
+		Assert.True(player.animation["jump"].enabled);
+		Input.SetButton("Pause", true);
+		Engine.Step();
+		Vector3 end = player.transform.position;
+		try
+		{
+			player.transform.position = Vector3.zero;
+			player.rigidbody.velocity = Vector3.zero;
+			mixer.loopingChannel1.clip = mixer.loopingChannel2.clip = null;
+			if (intro) new GameObject("Intro Sequence Controller");
+			Recorder(mode, file, dust, steps);
+			Engine.Run(0.5f);
+		}
+		finally { System.IO.File.Delete(file); }
+		Assert.Equal(plays, player.GetComponent<DummyKnightMotion>() != null);
+		Assert.Equal(plays, player.transform.position.y > 1);
+		Assert.Equal(plays ? 2 : 1, UnityEngine.Object.FindObjectsOfType(typeof(Light)).Length);
+	}
 }
