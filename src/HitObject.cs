@@ -22,7 +22,7 @@ public class HitObject : MonoBehaviour {
 		// The knight's sword and shield volumes are children of the body that carries the tag.
 		GameObject target = hit.attachedRigidbody ? hit.attachedRigidbody.gameObject : hit.gameObject;
 		if (target.tag == "Player") {
-			target.SendMessage("Hit", new HitRecord(hitType, gameObject, hit, collision), SendMessageOptions.DontRequireReceiver);
+			target.SendMessage("Hit", new HitRecord { Type = hitType, Other = gameObject, Collider = hit, Collision = collision }, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

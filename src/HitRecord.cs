@@ -9,8 +9,8 @@ public class HitRecord
 	public enum HitType
 	{
 		Normal,
-		ShieldBlockable,
 		Enemy,
+		ShieldBlockable,
 		KillInstantly,
 		Water,
 		Pit,
@@ -21,21 +21,8 @@ public class HitRecord
 		Secret,
 	}
 
-	private HitType type;
-	private GameObject other;
-	private Collider hitCollider;
-	private Collision collision;
-
-	public HitRecord(HitType type, GameObject other, Collider hitCollider, Collision collision)
-	{
-		this.type = type;
-		this.other = other;
-		this.hitCollider = hitCollider;
-		this.collision = collision;
-	}
-
-	public HitType Type { get { return type; } }
-	public GameObject Other { get { return other; } }
-	public Collider Collider { get { return hitCollider; } }
-	public Collision Collision { get { return collision; } }
+	public HitType Type;
+	public GameObject Other;
+	public Collider Collider;
+	public Collision Collision;
 }

@@ -45,7 +45,7 @@ public class KnightInventory : MonoBehaviour {
 			timeLeft -= Time.deltaTime;
 			if (timeLeft <= 0) {
 				timeLeft = 0;
-				gameObject.SendMessage("Hit", new HitRecord(HitRecord.HitType.TimeOver, gameObject, null, null), SendMessageOptions.DontRequireReceiver);
+				gameObject.SendMessage("Hit", new HitRecord { Type = HitRecord.HitType.TimeOver, Other = gameObject }, SendMessageOptions.DontRequireReceiver);
 			}
 		}
 	}
