@@ -33,8 +33,7 @@ public class Upsell : MonoBehaviour
 		float timeStart = Time.time;
 		Vector3 currentPosition = transform.position;
 		while (Time.time < timeStart + slideOutTime) {
-			// Time since start goes to Sinerp directly, so the easing fraction is elapsed seconds.
-			float x = Mathfx.Sinerp(oldX, targetX, Time.time - timeStart);
+			float x = Mathfx.Sinerp(oldX, targetX, (Time.time - timeStart) / slideOutTime);
 			currentPosition.x = x;
 			transform.position = currentPosition;
 			yield return null;

@@ -196,7 +196,7 @@ namespace UnityEngine
 			}
 			return q.Normalized();
 		}
-		Quaternion Normalized()
+		internal Quaternion Normalized()
 		{
 			float m = (float)Math.Sqrt(Dot(this, this));
 			return m < 1e-10f ? identity : new Quaternion(x / m, y / m, z / m, w / m);

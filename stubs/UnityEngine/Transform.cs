@@ -49,7 +49,7 @@ namespace UnityEngine
 		public Quaternion rotation
 		{
 			get { return parent_ == null ? localRotation : parent_.rotation * localRotation; }
-			set { localRotation = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value; }
+			set { value = value.Normalized(); localRotation = parent_ == null ? value : Quaternion.Inverse(parent_.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
