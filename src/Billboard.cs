@@ -22,6 +22,6 @@ public class Billboard : MonoBehaviour {
 		// so the look target sits level with this object in x and y.
 		delta = Vector3.Scale(delta, back);
 		
-		transform.LookAt(targetCamera.transform.position - delta, up);
+		transform.LookAt(transform.position - delta, up);
 	}
 }

@@ -21,9 +21,6 @@ public class ParticleVisibilityManager : MonoBehaviour
 	{
 		Vector3 diff = gameCamera.transform.position - transform.position;
 		float zDiffSqrd = diff.z * diff.z;
-		diff.z = 0.0f;
-		// diff.z is already zeroed, so this takes zDiffSqrd away a second time; greater depth
-		// makes the range wider.
 		if (diff.sqrMagnitude - zDiffSqrd < activationRadius * activationRadius)
 		{
 			emitter.emit = true;

@@ -39,6 +39,7 @@ public class Path : MonoBehaviour
 		}
 		
 		on = onAtStart;
+		activationStartTime = Time.time;
 	}
 	
 	void Update()
@@ -46,8 +47,7 @@ public class Path : MonoBehaviour
 		if (!on)
 			return;
 			
-		// Motion waits activationDelay seconds after the path is switched on. activationStartTime
-		// begins at 0, so the first delay counts from the start of the game.
+		// Motion waits activationDelay seconds after the path is switched on or started.
 		if (activationStartTime + activationDelay > Time.time)
 			return;
 		

@@ -31,8 +31,7 @@ public class SineMotion : MonoBehaviour {
 		
 		// factor in ever-increasing time
 		Vector3 offset;
-		// Keeps the sine argument small by wrapping elapsed time into the range 0 to 2π.
-		float t = Time.time % (Mathf.PI * 2);
+		float t = Time.time;
 		offset.x = Mathf.Sin (t * freq.x) * mag.x;
 		offset.y = Mathf.Sin (t * freq.y) * mag.y;
 		offset.z = Mathf.Sin (t * freq.z) * mag.z;
