@@ -5,7 +5,7 @@ public class AudioChannelBank: MonoBehaviour
 {
 	public int channelCount;
 	private AudioDirector director;
-	private bool soundEnabled;
+	private bool soundEnabled = true;
 	
 	/// <summary>
 	/// Kept in least-to-most recently used order, so the first match when scanning is the oldest
@@ -157,7 +157,7 @@ public class AudioChannelBank: MonoBehaviour
 		int channels = channelsIn3D.Count;
 		for (int i=channels-1; i>=0; i-- )
 		{
-			if (channelsIn3D[i].channel.isPlaying)
+			if (channelsIn3D[i].channel.isPlaying && channelsIn3D[i].fake3D)
 				this.director.Fake3DSound( channelsIn3D[i].channel, channelsIn3D[i].position, 
 				                           channelsIn3D[i].maxVolume);
 			else

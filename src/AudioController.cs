@@ -127,7 +127,7 @@ public class AudioController : MonoBehaviour
 		
 		while( Time.time < startTime + fadeSpeed)
 		{
-			currentVolume -= Mathf.Clamp(Time.deltaTime/fadeSpeed, 0,1f);
+			currentVolume = Mathf.Max(currentVolume - Time.deltaTime/fadeSpeed, 0);
 			
 			this.source.volume = currentVolume;
 			

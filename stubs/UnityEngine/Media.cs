@@ -27,32 +27,27 @@ namespace UnityEngine
 		public int priority = 128;
 		public float minDistance = 1f;
 		public float maxDistance = 500f;
-		float startedAt = -1f;
-		float pausedAt = -1f;
+		bool playing, paused;
+		float offset, at;
 		/// <summary>The clips started with PlayOneShot, for the host to see what was heard.</summary>
 		public readonly List<AudioClip> oneShots = new List<AudioClip>();
 
-		public bool isPlaying
-		{
-			get
-			{
-				if (startedAt < 0f || pausedAt >= 0f || clip == null) return false;
-				return loop || Time.time - startedAt < clip.length;
-			}
-		}
+		float elapsed { get { return offset + (playing && !paused ? Time.time - at : 0f); } }
+		public bool isPlaying { get { return playing && !paused && clip != null && (loop || elapsed < clip.length); } }
+		/// <summary>Set while stopped, it is where the next Play starts.</summary>
 		public float time
 		{
 			get
 			{
-				if (startedAt < 0f || clip == null) return 0f;
-				float t = (pausedAt >= 0f ? pausedAt : Time.time) - startedAt;
-				return loop && clip.length > 0f ? Mathf.Repeat(t, clip.length) : Mathf.Min(t, clip.length);
+				if (clip == null) return 0f;
+				return loop && clip.length > 0f ? Mathf.Repeat(elapsed, clip.length) : Mathf.Min(elapsed, clip.length);
 			}
-			set { startedAt = (pausedAt >= 0f ? pausedAt : Time.time) - value; }
+			set { offset = value; at = Time.time; }
 		}
-		public void Play() { startedAt = Time.time; pausedAt = -1f; }
-		public void Stop() { startedAt = -1f; pausedAt = -1f; }
-		public void Pause() { if (startedAt >= 0f && pausedAt < 0f) pausedAt = Time.time; }
+		/// <summary>Resumes a paused sound, else starts from the set time (from the start if playing).</summary>
+		public void Play() { if (playing && !paused) offset = 0f; playing = true; paused = false; at = Time.time; }
+		public void Stop() { playing = paused = false; offset = 0f; }
+		public void Pause() { if (playing && !paused) { offset = elapsed; paused = true; } }
 		public void PlayOneShot(AudioClip c) { oneShots.Add(c); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { oneShots.Add(c); }
 	}
