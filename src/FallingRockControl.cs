@@ -145,9 +145,7 @@ public class FallingRockControl : MonoBehaviour
 					velocity.z = 0.0f;
 					
 					scatter.rigidbody.velocity = velocity;
-					// Random.value times a ranged value lets the scale fall below minScatterScale,
-					// down to zero.
-					float scale = Random.value*Random.Range(minScatterScale, maxScatterScale);
+					float scale = Random.Range(minScatterScale, maxScatterScale);
 					scatter.transform.localScale = Vector3.one*scale;
 					
 					scatter.rigidbody.angularVelocity = Random.onUnitSphere*(Random.Range(minScatterRotation, maxScatterRotation));

@@ -1,7 +1,8 @@
 /*
  * Controls a projectile's lifetime. It removes the projectile after an optional delay, when it
  * leaves every camera's view, or when it hits a trigger collider. A hit can spawn an effect
- * object, and every trigger entry also reports a successful action to the player's inventory.
+ * object, and with `givePlayerTimeOnHit` every trigger entry also reports a successful action to the
+ * player's inventory.
  */
 using UnityEngine;
 using System.Collections;
@@ -43,7 +44,7 @@ public class ProjectileControl : MonoBehaviour {
 		}
 		
 		GameObject player = GameObject.FindWithTag ("Player");
-		if (player) {
+		if (player && givePlayerTimeOnHit) {
 			KnightInventory inventory = player.GetComponent<KnightInventory>();
 			// Assumes that the object tagged "Player" carries a `KnightInventory`.
 			inventory.ActionSuccessful();

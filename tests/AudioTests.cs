@@ -11,15 +11,16 @@ public class AudioTests : GameTest
 	public AudioTests()
 	{
 		player = new GameObject("Knight") { tag = "Player" };
-		dirObj = Make("Audio Director", 0, g =>
-		{
-			var bank = g.AddComponent<AudioChannelBank>();
-			bank.channelCount = 2;
-			g.AddComponent<AudioDirector>().audioBank = bank;
-		});
-		director = dirObj.GetComponent<AudioDirector>();
+		director = (dirObj = Director()).GetComponent<AudioDirector>();
 		Engine.Step();
 	}
+
+	internal static GameObject Director() => Make("Audio Director", 0, g =>
+	{
+		var bank = g.AddComponent<AudioChannelBank>();
+		bank.channelCount = 2;
+		g.AddComponent<AudioDirector>().audioBank = bank;
+	});
 
 	internal static GameObject Make(string name, float x, Action<GameObject> build)
 	{
@@ -31,7 +32,7 @@ public class AudioTests : GameTest
 		return g;
 	}
 
-	static AudioSource Src(GameObject g, AudioClip clip = null, int priority = 128)
+	internal static AudioSource Src(GameObject g, AudioClip clip = null, int priority = 128)
 	{
 		var s = g.AddComponent<AudioSource>();
 		s.clip = clip;

@@ -43,6 +43,15 @@ namespace UnityEngine
 		public static void RegisterResource(string path, Object asset) { resources[path] = asset; }
 		internal static Object FindResource(string path) { return resources.TryGetValue(path, out Object o) ? o : null; }
 
+		/// <summary>Takes an object built inactive out of the scene as an asset (a prefab): it is never
+		/// found or updated, and Instantiate makes active live copies of it.</summary>
+		public static GameObject Prefab(GameObject g)
+		{
+			foreach (GameObject part in g.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject)) objects.Remove(part);
+			g.activeSelf_ = true;
+			return g;
+		}
+
 		public static void Run(float seconds, float deltaTime = 0.02f)
 		{
 			for (float t = 0f; t < seconds - 1e-5f; t += deltaTime) Step(deltaTime);

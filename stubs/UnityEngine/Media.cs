@@ -107,7 +107,9 @@ namespace UnityEngine
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 
-		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
+		AnimationState queued;
+		float queuedAt;
+		public AnimationState this[string name] { get { Settle(); return states.FirstOrDefault(s => s.name == name); } }
 		public IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
 		public int GetClipCount() { return states.Count; }
 		public AnimationClip GetClip(string name) { return this[name]?.clip; }
@@ -120,7 +122,7 @@ namespace UnityEngine
 		}
 		public void RemoveClip(string name) { states.RemoveAll(s => s.name == name); }
 
-		public bool isPlaying { get { return states.Any(s => s.enabled && !s.Finished()); } }
+		public bool isPlaying { get { Settle(); return states.Any(s => s.enabled && !s.Finished()); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled && !s.Finished(); }
 
 		public bool Play() { return clip != null && Play(clip.name); }
@@ -128,6 +130,7 @@ namespace UnityEngine
 		{
 			AnimationState s = this[name];
 			if (s == null) return false;
+			queued = null;
 			foreach (AnimationState other in states.Where(o => o != s && o.layer == s.layer)) { other.enabled = false; other.weight = 0f; }
 			s.enabled = true;
 			s.weight = 1f;
@@ -136,8 +139,25 @@ namespace UnityEngine
 		}
 		public void CrossFade(string name) { Play(name); }
 		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public AnimationState PlayQueued(string name) { Play(name); return this[name]; }
-		public void Stop() { foreach (AnimationState s in states) Stop(s); }
+		/// <summary>Starts the animation once those playing now have finished.</summary>
+		public AnimationState PlayQueued(string name)
+		{
+			AnimationState s = this[name];
+			if (s == null) return null;
+			queued = s;
+			queuedAt = Time.time + states.Where(o => o.enabled && !o.Finished()).Select(o => o.length - o.time).DefaultIfEmpty(0f).Max();
+			Settle();
+			return s;
+		}
+		void Settle()
+		{
+			if (queued == null || Time.time < queuedAt) return;
+			AnimationState s = queued;
+			queued = null;
+			Play(s.name);
+			s.time = Time.time - queuedAt;
+		}
+		public void Stop() { queued = null; foreach (AnimationState s in states) Stop(s); }
 		public void Stop(string name) { if (this[name] != null) Stop(this[name]); }
 		static void Stop(AnimationState s) { s.enabled = false; s.weight = 0f; s.time = 0f; }
 		public void Sample() { }
