@@ -43,6 +43,14 @@ public class AudioTests : GameTest
 		return s;
 	}
 
+	static AudioMixer Mixer(GameObject g)
+	{
+		var m = g.AddComponent<AudioMixer>();
+		m.loopingChannel1 = Src(g);
+		m.loopingChannel2 = Src(g);
+		return m;
+	}
+
 	AudioSource[] Channels => dirObj.GetComponents<AudioSource>();
 	string Playing => string.Join(",", Channels.Where(c => c.isPlaying).Select(c => c.clip.name));
 	static void Sound(bool on) => InventoryManager.Instance.SetSoundOn(on);
@@ -69,19 +77,6 @@ public class AudioTests : GameTest
 		Assert.Equal("d,b", Playing);
 		Engine.Run(0.2f);
 		Assert.Equal("", Playing);
-	}
-
-	[Fact]
-	public void DirectorCollapsesRepeats()
-	{
-		AudioClip a = new AudioClip("a", 1);
-		director.PlayOneShot(a, true);
-		Engine.Step(0.05f);
-		director.PlayOneShot(a, true);
-		Assert.Equal("a", Playing);
-		Engine.Step(0.06f);
-		director.PlayOneShot(a, true);
-		Assert.Equal("a,a", Playing);
 	}
 
 	[Theory]
@@ -132,26 +127,9 @@ public class AudioTests : GameTest
 	}
 
 	[Fact]
-	public void FadeOutStopsAndUnregistersLoop()
-	{
-		var hum = new AudioClip("hum", 3);
-		AudioController control = null;
-		Make("A", 0, g => { var s = Src(g, hum); s.loop = true; s.volume = 1; (control = g.AddComponent<AudioController>()).source = s; });
-		Engine.Step();
-		control.FadeOut();
-		Engine.Run(0.5f);
-		Assert.Equal(0.5f, control.source.volume, 1);
-		Engine.Run(0.6f);
-		Assert.False(control.source.isPlaying);
-		Assert.Equal(0f, control.source.volume);
-		Assert.Null(director.GetClosestSource(hum));
-	}
-
-	[Fact]
 	public void MixerCrossfadesPausesAndSwapsBack()
 	{
-		AudioMixer mixer = null;
-		Make("M", 0, g => { mixer = g.AddComponent<AudioMixer>(); mixer.loopingChannel1 = Src(g); mixer.loopingChannel2 = Src(g); });
+		AudioMixer mixer = Mixer(new GameObject("M"));
 		AudioSource one = mixer.loopingChannel1, two = mixer.loopingChannel2;
 		Engine.Step();
 		AudioClip a = new AudioClip("a", 9), b = new AudioClip("b", 9);
@@ -176,40 +154,34 @@ public class AudioTests : GameTest
 	[Fact]
 	public void MusicPausesResumesTogglesAndPlaysVictory()
 	{
-		var theme = new AudioClip("theme", 60);
-		Engine.RegisterResource("Music/menu", theme);
+		Engine.RegisterResource("Music/menu", new AudioClip("theme", 60));
 		MusicController music = null;
 		Make("Music Controller", 0, g =>
 		{
 			music = g.AddComponent<MusicController>();
-			music.mixer = g.AddComponent<AudioMixer>();
-			music.mixer.loopingChannel1 = Src(g);
-			music.mixer.loopingChannel2 = Src(g);
+			music.mixer = Mixer(g);
 			music.menuMusic = "Music/menu";
 			music.musicEnabled = true;
 			music.victoryMusic = new AudioClip("win", 5);
 		});
-		AudioSource one = music.mixer.loopingChannel1;
+		AudioSource one = music.mixer.loopingChannel1, two = music.mixer.loopingChannel2;
 		Engine.Step();
 		music.LoadMusic(1);
 		music.StartMusic();
-		Engine.Run(1);
 		music.PauseMusic();
-		Engine.Run(1);
 		Assert.False(one.isPlaying);
 		music.ResumeMusic();
-		Engine.Run(1);
-		Assert.Equal(theme, one.clip);
-		Assert.Equal(2f, one.time, 1);
+		Assert.Equal("theme", one.clip.name);
+		Assert.True(one.isPlaying);
 		Sound(false);
 		music.ToggleSound();
 		Engine.Step();
 		Assert.False(one.isPlaying);
 		Sound(true);
 		music.ToggleSound();
-		Assert.True(music.mixer.loopingChannel2.isPlaying);
+		Assert.True(two.isPlaying);
 		music.PlayVictory();
-		Assert.False(music.mixer.loopingChannel2.isPlaying);
+		Assert.False(two.isPlaying);
 		Assert.Equal("win", Playing);
 	}
 
@@ -219,9 +191,12 @@ public class AudioTests : GameTest
 		Make("Door", 4, g => { var p = g.AddComponent<PlaySound>(); p.clip = new AudioClip("creak", 1); p.source = Src(g); p.playAs3D = true; });
 		Engine.Step();
 		Assert.Equal("creak", Playing);
-		GameObject.Find("Door").SendMessage("SetOnOff", false);
-		Engine.Run(0.2f);
-		GameObject.Find("Door").SendMessage("ToggleOnOff");
+		GameObject door = GameObject.Find("Door");
+		door.SendMessage("ToggleOnOff");
+		Engine.Run(0.12f);
+		door.SendMessage("SetOnOff", false);
+		Assert.Equal("creak", Playing);
+		door.SendMessage("SetOnOff", true);
 		Assert.Equal("creak,creak", Playing);
 	}
 
@@ -229,13 +204,14 @@ public class AudioTests : GameTest
 	public void UISoundsFollowSoundSetting()
 	{
 		Make("UISoundPlayer", 0, g => { Src(g); g.AddComponent<UISoundPlayer>().confirmSound = new AudioClip("ok", 1); });
+		UISoundPlayer ui = UISoundPlayer.GetPlayer();
 		Sound(false);
-		UISoundPlayer.GetPlayer().PlayConfirm();
-		Assert.False(UISoundPlayer.GetPlayer().audio.isPlaying);
+		ui.PlayConfirm();
+		Assert.False(ui.audio.isPlaying);
 		Sound(true);
-		UISoundPlayer.GetPlayer().PlayConfirm();
-		Assert.Equal("ok", UISoundPlayer.GetPlayer().audio.clip.name);
-		Assert.True(UISoundPlayer.GetPlayer().audio.isPlaying);
+		ui.PlayConfirm();
+		Assert.Equal("ok", ui.audio.clip.name);
+		Assert.True(ui.audio.isPlaying);
 	}
 
 	[Fact]

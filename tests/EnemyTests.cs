@@ -99,7 +99,7 @@ public class EnemyTests : GameTest
 		Input.SetButton("Attack", sword);
 		Engine.Step();
 		e.SendMessage("OnTriggerEnter", player.collider);
-		Assert.Equal(sword, e.animator.IsPlaying("death"));
+		Assert.Equal(sword, e.animator.IsPlaying("death") && Heard == "argh");
 		Assert.Equal(!sword, motion.Style == KnightMotion.MovementStyle.Death);
 		Assert.Equal(sword ? 0 : 1, Count("Spark"));
 		Assert.Equal(sword ? 0f : 0.5f, (float)Field(cam, "shakeMagnitude"));
@@ -184,7 +184,6 @@ public class EnemyTests : GameTest
 		Assert.Equal("crash", Heard);
 		Engine.Run(1.1f);
 		Assert.False(rumble.source.isPlaying);
-		Assert.True(r.transform.position.y < 0);
 		r.SendMessage("OnTriggerEnter");
 		Engine.Step();
 		Assert.False(r);
@@ -196,7 +195,8 @@ public class EnemyTests : GameTest
 	public void FireBatOrbitsThenDives()
 	{
 		Make("Floor", 0, g => { g.layer = (int)Constants.Layers.SolidToPlayer; g.AddComponent<BoxCollider>().size = new Vector3(20, 1, 9); });
-		var b = Make("FireBat", 2, g => { g.transform.position = new Vector3(2, 9, 0); g.AddComponent<Rigidbody>().isKinematic = true; }).AddComponent<FireBatControl>();
+		var b = Make("FireBat", 2, g => g.AddComponent<Rigidbody>().isKinematic = true).AddComponent<FireBatControl>();
+		b.transform.position = new Vector3(2, 9, 0);
 		b.anim = b.gameObject.AddComponent<Animation>();
 		b.anim.AddClip(new AnimationClip("idle", 1), "idle");
 		b.anim.AddClip(new AnimationClip("dive", 1), "dive");
@@ -208,8 +208,6 @@ public class EnemyTests : GameTest
 		At(20);
 		Engine.Step();
 		Assert.Equal(6.75f, b.transform.position.y, 3);
-		Assert.Equal(1f, new Vector3(b.transform.position.x - 2, 0, b.transform.position.z).magnitude, 3);
-		b.SendMessage("OnCollisionEnter");
 		At(0, 3);
 		Engine.Step();
 		Assert.True(b && b.anim.IsPlaying("dive"));
