@@ -14,9 +14,22 @@ public static class Program
 		Engine.LevelLoaded += level => Console.WriteLine("Scene " + level + " loaded.");
 
 		new GameObject("Inventory Manager").AddComponent<InventoryManager>();
+
+		// The music controller as the scene holds it: kept across scenes, with its mixer's two
+		// channels and the menu track. The tracks are blank placeholders; the art is not written.
 		GameObject music = new GameObject("Music Controller");
-		music.AddComponent<AudioSource>();
-		music.AddComponent<MusicController>();
+		music.SetActive(false);
+		music.AddComponent<PersistentObject>();
+		AudioMixer mixer = music.AddComponent<AudioMixer>();
+		mixer.loopingChannel1 = music.AddComponent<AudioSource>();
+		mixer.loopingChannel2 = music.AddComponent<AudioSource>();
+		MusicController controller = music.AddComponent<MusicController>();
+		controller.mixer = mixer;
+		controller.menuMusic = "Music/Menu";
+		controller.musicEnabled = true;
+		Engine.RegisterResource(controller.menuMusic, new AudioClip(controller.menuMusic, 60f));
+		music.SetActive(true);
+
 		new GameObject("Startup").AddComponent<Startup>();
 
 		for (int frame = 0; frame < 600 && Application.loadedLevel == 0; frame++)
@@ -24,7 +37,6 @@ public static class Program
 
 		Console.WriteLine(hadSave ? "Restored the saved game." : "Started a new game.");
 		Console.WriteLine("Now in scene " + Application.loadedLevel + ".");
-		InventoryManager.Instance.Save();
 		return Application.loadedLevel == 0 ? 1 : 0;
 	}
 }
