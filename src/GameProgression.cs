@@ -36,6 +36,7 @@ public class GameProgression : MonoBehaviour {
 	
 	private bool loadInProgress;
 	private int previousScene = (int)Constants.Scene.Title;
+	private int loadedScene;
 	private int currentWorld;
 	private bool tutorialShown;
 	private CameraTransitionController transition;
@@ -49,6 +50,10 @@ public class GameProgression : MonoBehaviour {
 			}
 			return _instance;
 		}
+	}
+	
+	private void Awake() {
+		loadedScene = Application.loadedLevel;
 	}
 	
 	/// <summary>
@@ -220,19 +225,16 @@ public class GameProgression : MonoBehaviour {
 			}
 		}
 		if(transition) {
+			// A wipe still running would hide the camera, and stop this one, when it ends.
+			while(transition.Animating) {
+				yield return null;
+			}
 			transition.IrisOut();
 			while(transition.Animating) {
 				yield return null;
 			}
 		}
 		
-		if(scene != fromScene) {
-			previousScene = fromScene;
-			tutorialShown = false;
-		}
-		if(scene >= (int)Constants.Scene.FirstLevel) {
-			currentWorld = GetLevelWorld(scene - (int)Constants.Scene.FirstLevel);
-		}
 		Application.LoadLevel(scene);
 		yield return null;
 		
@@ -254,6 +256,20 @@ public class GameProgression : MonoBehaviour {
 			}
 		}
 		loadInProgress = false;
+	}
+	
+	/// <summary>
+	/// Follows every load, whoever started it, so the cards screen also knows where it was opened.
+	/// </summary>
+	private void OnLevelWasLoaded(int scene) {
+		if(scene != loadedScene) {
+			previousScene = loadedScene;
+			tutorialShown = false;
+		}
+		loadedScene = scene;
+		if(scene >= (int)Constants.Scene.FirstLevel) {
+			currentWorld = GetLevelWorld(scene - (int)Constants.Scene.FirstLevel);
+		}
 	}
 	
 	private MusicController FindMusicController() {

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using Object = UnityEngine.Object;
 using KE = InputManager.KeyEventType;
 
 public class ProgressionTests : GameTest
@@ -30,6 +31,7 @@ public class ProgressionTests : GameTest
 	public ProgressionTests()
 	{
 		typeof(PlatformTools).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, platform);
+		typeof(CameraTransitionController).GetField("animating", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 	}
 
 	/// <summary>An object holding T whose fields are set before its Awake, as a scene holds it.</summary>
@@ -183,5 +185,154 @@ public class ProgressionTests : GameTest
 		Application.LoadLevel(2);
 		Engine.Step();
 		Assert.True(P.GetCurrentLevelIndex() < 0 && !P.IsGameRunning());
+	}
+
+	static Transform[] Nodes(string name, int count, Transform parent)
+	{
+		return Enumerable.Range(0, count).Select(i => {
+			var g = new GameObject(name + i);
+			g.transform.parent = parent;
+			return g.transform;
+		}).ToArray();
+	}
+
+	static SpriteDefinition Sprite(string name)
+	{
+		return new SpriteDefinition { name = name, position = new GameObject(name), width = 8, height = 8,
+			animation = new SpriteDefinition.SpriteAnimation { frames = Enumerable.Range(0, 4)
+				.Select(i => new SpriteDefinition.AnimationFrame { left = 8 * i, width = 8, height = 8 }).ToArray() } };
+	}
+
+	static int Count(string name)
+	{
+		return Object.FindObjectsOfType(typeof(LevelSelectButton)).Count(b => b.name == name);
+	}
+
+	static Component Piece(int level)
+	{
+		return (Component)Object.FindObjectsOfType(typeof(LevelSelectButton)).First(b => ((LevelSelectButton)b).index == level);
+	}
+
+	void LevelSelect()
+	{
+		LevelBook book = Add<LevelBook>("Book", b => {
+			b.slideDistance = 100;
+			b.slideTime = 0.2f;
+			foreach (FieldInfo f in typeof(LevelBook).GetFields())
+				if (f.FieldType == typeof(Transform[]))
+					f.SetValue(b, Nodes(f.Name, 78, b.transform));
+				else if (f.FieldType == typeof(Transform))
+					f.SetValue(b, Nodes(f.Name, 1, b.transform)[0]);
+		});
+		LevelSelectSprites sprites = Add<LevelSelectSprites>("Sprites", s => {
+			s.spriteMan = s.gameObject.AddComponent<SpriteManager>();
+			s.alternateAndroidMaterial = new Material { mainTexture = new Texture2D(64, 64) };
+			s.sprites = new[] { Sprite("Rank1") };
+		});
+		Add<LevelSelectController>("Level Select Controller", c => {
+			c.books = new[] { book };
+			c.levelSelectSprites = sprites;
+		});
+	}
+
+	[Fact]
+	public void LevelSelectBuildsBooksAndStartsLevels()
+	{
+		Persistent();
+		P.NewGame();
+		Load(0, 0);
+		P.CompleteLevel(false, false, 70, GameProgression.Rank.A);
+		Engine.LevelLoaded += level => { if (level == 2) LevelSelect(); };
+		Go(P.GoToLevelSelect);
+		SpriteDefinition rank = Object.FindObjectOfType(typeof(LevelSelectSprites)) is LevelSelectSprites s ? s.sprites[0] : null;
+		Assert.True(rank.Visible && rank.CurrentFrame == 2);
+		Assert.Equal(new[] { 1, 1, 0 }, new[] { Count("ranks2(Clone)"), Count("check0(Clone)"), Count("coin0(Clone)") });
+		AudioSource ui = GameObject.Find("UISoundPlayer").audio;
+		Piece(2).SendMessage("Touch", true);
+		Assert.Equal("buzzer", ui.clip.name);
+		P.UnlockAllLevels();
+		Piece(11).SendMessage("Touch", true);
+		Assert.Equal("required divingHelmet;", platform.log);
+		Inv.MergeCloudSave("{\"progression\":{\"7\":3},\"ranks\":{\"7\":1}}");
+		Engine.Step();
+		Assert.Equal(2, Count("check0(Clone)"));
+		Send(3);
+		Engine.Run(0.3f);
+		Assert.Equal(1, P.CurrentWorld);
+		Assert.False(rank.Visible);
+		Assert.Equal(-100f, GameObject.Find("Book").transform.position.x, 3);
+		Piece(0).SendMessage("Touch", true);
+		Assert.Equal("confirm", ui.clip.name);
+		Engine.Run(1f);
+		Assert.Equal(19, Application.loadedLevel);
+	}
+
+	[Fact]
+	public void CardsTurnZoomAndLeave()
+	{
+		Persistent();
+		P.NewGame();
+		Inv.SetLevelSecret(6, true);
+		Go(P.GoToLevelSelect);
+		Engine.LevelLoaded += level => {
+			var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+			camera.AddComponent<Camera>();
+			var root = new GameObject("Cards");
+			Transform[] hearts = Nodes("heart", 3, root.transform);
+			hearts[1].gameObject.AddComponent<CardButton>();
+			Add<CardController>("Card Controller", c => {
+				c.cardRoot = root.transform;
+				c.heartsController = Add<ElasticDragControl>("Hearts", e => e.panes = hearts).gameObject;
+				c.diamondsController = c.clubsController = c.spadesController = new GameObject("Other");
+				c.pickerController = new GameObject("Picker");
+				c.zoomOffset = new Vector3(0, 0, -5);
+				c.zoomSpeed = 0.2f;
+				c.doubleClickDelay = 0.3f;
+			});
+		};
+		Application.LoadLevel(4);
+		Engine.Run(0.1f);
+		Transform card = GameObject.Find("Cards/heart1").transform;
+		Assert.Equal(180f, card.localRotation.eulerAngles.y, 2);
+		Assert.Equal(0f, GameObject.Find("Cards/heart2").transform.localRotation.eulerAngles.y, 2);
+		AudioSource ui = GameObject.Find("UISoundPlayer").audio;
+		Transform camera = GameObject.FindWithTag("MainCamera").transform;
+		for (int i = 0; i < 2; i++) {
+			card.gameObject.SendMessage("Touch", true);
+			Assert.Equal("confirm", ui.clip.name);
+			Engine.Run(0.3f);
+			Assert.Equal(-5f, camera.position.z, 3);
+			Assert.True(GameObject.Find("Hearts") && !GameObject.Find("Picker"));
+			if (i == 0) {
+				Send(-1);
+				Send(-1);
+			} else
+				Send(7);
+			Assert.Equal("cancel", ui.clip.name);
+			Engine.Run(0.3f);
+			Assert.Equal(0f, camera.position.z, 3);
+			Assert.NotNull(GameObject.Find("Picker"));
+		}
+		Send(7);
+		Engine.Run(1f);
+		Assert.Equal(2, Application.loadedLevel);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void DemoMenuStartsTheFirstLevel(bool touch)
+	{
+		Persistent();
+		Add<DemoMainMenuController>("Demo", d => d.showControlsDelay = touch ? 100f : 1f);
+		Engine.Step();
+		Assert.True(GameObject.Find("TransitionCamera/iris").activeSelf);
+		if (touch)
+			Send(-1);
+		else
+			Engine.Run(1f);
+		Engine.Run(1f);
+		Assert.Equal(6, Application.loadedLevel);
+		Assert.True(new[] { "divingHelmet", "armor", "fireSword", "magnetShield" }.All(Inv.GetEquipped));
 	}
 }
