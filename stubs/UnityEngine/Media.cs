@@ -27,32 +27,27 @@ namespace UnityEngine
 		public int priority = 128;
 		public float minDistance = 1f;
 		public float maxDistance = 500f;
-		float startedAt = -1f;
-		float pausedAt = -1f;
+		bool playing, paused;
+		float offset, at;
 		/// <summary>The clips started with PlayOneShot, for the host to see what was heard.</summary>
 		public readonly List<AudioClip> oneShots = new List<AudioClip>();
 
-		public bool isPlaying
-		{
-			get
-			{
-				if (startedAt < 0f || pausedAt >= 0f || clip == null) return false;
-				return loop || Time.time - startedAt < clip.length;
-			}
-		}
+		float elapsed { get { return offset + (playing && !paused ? Time.time - at : 0f); } }
+		public bool isPlaying { get { return playing && !paused && clip != null && (loop || elapsed < clip.length); } }
+		/// <summary>Set while stopped, it is where the next Play starts.</summary>
 		public float time
 		{
 			get
 			{
-				if (startedAt < 0f || clip == null) return 0f;
-				float t = (pausedAt >= 0f ? pausedAt : Time.time) - startedAt;
-				return loop && clip.length > 0f ? Mathf.Repeat(t, clip.length) : Mathf.Min(t, clip.length);
+				if (clip == null) return 0f;
+				return loop && clip.length > 0f ? Mathf.Repeat(elapsed, clip.length) : Mathf.Min(elapsed, clip.length);
 			}
-			set { startedAt = (pausedAt >= 0f ? pausedAt : Time.time) - value; }
+			set { offset = value; at = Time.time; }
 		}
-		public void Play() { startedAt = Time.time; pausedAt = -1f; }
-		public void Stop() { startedAt = -1f; pausedAt = -1f; }
-		public void Pause() { if (startedAt >= 0f && pausedAt < 0f) pausedAt = Time.time; }
+		/// <summary>Resumes a paused sound, else starts from the set time (from the start if playing).</summary>
+		public void Play() { if (playing && !paused) offset = 0f; playing = true; paused = false; at = Time.time; }
+		public void Stop() { playing = paused = false; offset = 0f; }
+		public void Pause() { if (playing && !paused) { offset = elapsed; paused = true; } }
 		public void PlayOneShot(AudioClip c) { oneShots.Add(c); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { oneShots.Add(c); }
 	}
@@ -112,7 +107,9 @@ namespace UnityEngine
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
 
-		public AnimationState this[string name] { get { return states.FirstOrDefault(s => s.name == name); } }
+		AnimationState queued;
+		float queuedAt;
+		public AnimationState this[string name] { get { Settle(); return states.FirstOrDefault(s => s.name == name); } }
 		public IEnumerator GetEnumerator() { return states.ToList().GetEnumerator(); }
 		public int GetClipCount() { return states.Count; }
 		public AnimationClip GetClip(string name) { return this[name]?.clip; }
@@ -125,7 +122,7 @@ namespace UnityEngine
 		}
 		public void RemoveClip(string name) { states.RemoveAll(s => s.name == name); }
 
-		public bool isPlaying { get { return states.Any(s => s.enabled && !s.Finished()); } }
+		public bool isPlaying { get { Settle(); return states.Any(s => s.enabled && !s.Finished()); } }
 		public bool IsPlaying(string name) { AnimationState s = this[name]; return s != null && s.enabled && !s.Finished(); }
 
 		public bool Play() { return clip != null && Play(clip.name); }
@@ -133,6 +130,7 @@ namespace UnityEngine
 		{
 			AnimationState s = this[name];
 			if (s == null) return false;
+			queued = null;
 			foreach (AnimationState other in states.Where(o => o != s && o.layer == s.layer)) { other.enabled = false; other.weight = 0f; }
 			s.enabled = true;
 			s.weight = 1f;
@@ -141,8 +139,25 @@ namespace UnityEngine
 		}
 		public void CrossFade(string name) { Play(name); }
 		public void CrossFade(string name, float fadeLength) { Play(name); }
-		public AnimationState PlayQueued(string name) { Play(name); return this[name]; }
-		public void Stop() { foreach (AnimationState s in states) Stop(s); }
+		/// <summary>Starts the animation once those playing now have finished.</summary>
+		public AnimationState PlayQueued(string name)
+		{
+			AnimationState s = this[name];
+			if (s == null) return null;
+			queued = s;
+			queuedAt = Time.time + states.Where(o => o.enabled && !o.Finished()).Select(o => o.length - o.time).DefaultIfEmpty(0f).Max();
+			Settle();
+			return s;
+		}
+		void Settle()
+		{
+			if (queued == null || Time.time < queuedAt) return;
+			AnimationState s = queued;
+			queued = null;
+			Play(s.name);
+			s.time = Time.time - queuedAt;
+		}
+		public void Stop() { queued = null; foreach (AnimationState s in states) Stop(s); }
 		public void Stop(string name) { if (this[name] != null) Stop(this[name]); }
 		static void Stop(AnimationState s) { s.enabled = false; s.weight = 0f; s.time = 0f; }
 		public void Sample() { }
