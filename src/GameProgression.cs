@@ -3,8 +3,8 @@
  * follow the menu scenes, from Constants.Scene.FirstLevel on, and level number 12 of each world is
  * its Knightmare level. Progress is read from and written to InventoryManager under each level's
  * scene index, and MasterOfUnlocking's rules can lock a level on top of the saved flag. Every move
- * ends the music, closes the iris, loads the scene, then loads and starts its music and opens the
- * iris again. The lazily created instance lives on its own object, kept across scene loads.
+ * ends the music, closes the iris and loads the scene; the load ends as the new scene arrives, and
+ * the next frame loads and starts its music and opens the iris again. The lazily created instance lives on its own object, kept across scene loads.
  */
 using UnityEngine;
 using System.Collections;
@@ -238,24 +238,14 @@ public class GameProgression : MonoBehaviour {
 		Application.LoadLevel(scene);
 		yield return null;
 		
-		// The scene left may have stopped time for a pause or its results.
-		Time.timeScale = 1f;
-		if(scene >= (int)Constants.Scene.FirstLevel) {
-			PlatformTools.Instance.PostLoadOptimize();
-		}
 		music = FindMusicController();
 		if(music) {
 			music.LoadMusic(scene);
 			music.StartMusic();
 		}
-		
 		if(transition) {
 			transition.IrisIn();
-			while(transition.Animating) {
-				yield return null;
-			}
 		}
-		loadInProgress = false;
 	}
 	
 	/// <summary>
@@ -267,8 +257,13 @@ public class GameProgression : MonoBehaviour {
 			tutorialShown = false;
 		}
 		loadedScene = scene;
+		loadInProgress = false;
+		// The scene left may have stopped time for a pause or its results; a level's
+		// GameFlowController sets its own pace when it starts.
+		Time.timeScale = 1f;
 		if(scene >= (int)Constants.Scene.FirstLevel) {
 			currentWorld = GetLevelWorld(scene - (int)Constants.Scene.FirstLevel);
+			PlatformTools.Instance.PostLoadOptimize();
 		}
 	}
 	

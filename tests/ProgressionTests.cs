@@ -64,12 +64,18 @@ public class ProgressionTests : GameTest
 			foreach (FieldInfo f in typeof(MusicController).GetFields().Where(f => f.FieldType == typeof(string)))
 				f.SetValue(m, Clip(f.Name).name);
 			m.musicEnabled = true;
+			m.victoryMusic = Clip("victory");
 		});
 		Add<CameraTransitionController>("TransitionCamera", t => {
 			t.gameObject.AddComponent<Camera>();
 			t.irisGeometry = new GameObject("iris");
 			t.irisGeometry.transform.parent = t.transform;
 			t.zoomTime = 0.2f;
+		});
+		Add<AudioDirector>("Audio Director", d => {
+			d.gameObject.AddComponent<PersistentObject>();
+			d.audioBank = d.gameObject.AddComponent<AudioChannelBank>();
+			d.audioBank.channelCount = 2;
 		});
 		Add<UISoundPlayer>("UISoundPlayer", u => {
 			u.gameObject.AddComponent<PersistentObject>();
@@ -334,5 +340,223 @@ public class ProgressionTests : GameTest
 		Engine.Run(1f);
 		Assert.Equal(6, Application.loadedLevel);
 		Assert.True(new[] { "divingHelmet", "armor", "fireSword", "magnetShield" }.All(Inv.GetEquipped));
+	}
+
+	static string[] Heard()
+	{
+		return GameObject.Find("Audio Director").GetComponents<AudioSource>().Where(c => c.isPlaying).Select(c => c.clip.name).ToArray();
+	}
+
+	bool MusicOn { get { return mixer.loopingChannel1.isPlaying || mixer.loopingChannel2.isPlaying; } }
+
+	/// <summary>The knight and the HUD of a level, with the abilities the level grants.</summary>
+	static GameObject Knight(bool sword = false)
+	{
+		GameObject knight = Add<KnightInventory>("RunningKnight", k => {
+			k.gameObject.tag = "Player";
+			k.attachPoints = Nodes("attach", 4, k.transform);
+			k.gameObject.AddComponent<Rigidbody>().isKinematic = true;
+			KnightMotion m = k.gameObject.AddComponent<KnightMotion>();
+			m.shieldUpVolume = new GameObject("Shield");
+			m.swordVolume = new GameObject("Sword");
+		}).gameObject;
+		Add<HUD>("HUD", h => {
+			h.spriteMan = h.gameObject.AddComponent<SpriteManager>();
+			h.spriteMan.material = new Material { mainTexture = new Texture2D(64, 64) };
+			h.sprites = Enumerable.Range(0, 4).Select(i => Sprite("Button" + i)).ToArray();
+			h.resultsButtons = new GameObject[0];
+		});
+		Add<AbilityProgressionController>("Abilities", a => a.sword = sword);
+		return knight;
+	}
+
+	[Theory]
+	[InlineData(0, 10, 0, "award divingHelmet;required divingHelmet;", 2)]
+	[InlineData(3, 12, 0, "ending;", 2)]
+	[InlineData(0, 3, 10, "special 0;", 9)]
+	[InlineData(0, 0, 8, "", 2)]
+	[InlineData(0, 0, 0, "", 7)]
+	public void LevelEndSavesShowsAndMoves(int world, int level, int key, string dialogs, int scene)
+	{
+		Persistent();
+		P.NewGame();
+		bool secret = key == 10;
+		if (secret)
+			for (int i = 0; i < 13; i++)
+				Inv.SetLevelSecret(6 + i, true);
+		Engine.LevelLoaded += l => {
+			GameObject knight = Knight();
+			if (secret)
+				knight.SendMessage("ReceivedHit", HitRecord.HitType.Secret);
+			new GameObject("Coin").tag = "Coin";
+			Add<LevelEnd>("Level End", e => e.gameObject.AddComponent<BoxCollider>());
+		};
+		Go(() => P.GoToLevel(world, level));
+		GameObject end = GameObject.Find("Level End");
+		end.SendMessage("OnTriggerEnter", GameObject.Find("RunningKnight").collider);
+		Engine.Run(0.2f);
+		Assert.Contains("victory", Heard());
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal("write;results " + (secret ? 20 : 10) + " 0;" + dialogs, platform.log);
+		Assert.True(P.IsLevelCompleted(world, level));
+		Send(key);
+		Engine.Run(1f);
+		Assert.Equal(scene, Application.loadedLevel);
+		Assert.False(end);
+	}
+
+	GameFlowController Flow()
+	{
+		Knight();
+		var common = new GameObject("CommonControllers");
+		return Add<GameFlowController>("Game Flow Controller", f => {
+			f.transform.parent = common.transform;
+			f.gameObject.AddComponent<AudioSource>();
+			f.pauseSound = Clip("pause");
+			f.unpauseSound = Clip("unpause");
+			f.timeScale = 0.8f;
+			f.tabletHUD = new GameObject("Tablet");
+		});
+	}
+
+	[Fact]
+	public void FlowPausesResumesAndSleeps()
+	{
+		Persistent();
+		GameFlowController flow = null;
+		Engine.LevelLoaded += l => {
+			Screen.width = 1280;
+			Screen.height = 720;
+			flow = Flow();
+		};
+		Go(() => P.GoToLevel(0, 0));
+		Assert.Null(GameObject.Find("HUD").GetComponent<HUD>());
+		Assert.Equal(0.8f, Time.timeScale);
+		Send(6, KE.ReleaseTriggered);
+		Assert.True(flow.Paused && Time.timeScale == 0f && !MusicOn);
+		Assert.Contains("pause", Heard());
+		Engine.Run(1f);
+		Send(6, KE.ReleaseTriggered);
+		Assert.True(!flow.Paused && Time.timeScale == 0.8f && MusicOn);
+		Assert.Contains("unpause", Heard());
+		flow.TimeScale = 0.5f;
+		Assert.Equal(0.5f, Time.timeScale);
+		flow.SendMessage("ResumeFromSleep", "");
+		Assert.True(flow.Paused && Time.timeScale == 0f);
+		Send(11, KE.ReleaseTriggered);
+		Engine.Step();
+		Assert.False(Inv.GetSoundOn() || MusicOn);
+	}
+
+	[Theory]
+	[InlineData("pause", 7, 2)]
+	[InlineData("pause", 8, 2)]
+	[InlineData("pause", 9, 3)]
+	[InlineData("", 10, 6)]
+	[InlineData("dead", 6, 6)]
+	[InlineData("time over", 6, 6)]
+	public void FlowKeysLeaveOrRestart(string state, int key, int scene)
+	{
+		Persistent();
+		Engine.LevelLoaded += l => Flow();
+		Go(() => P.GoToLevel(0, 0));
+		GameObject knight = GameObject.Find("RunningKnight");
+		if (state == "pause")
+			Send(6, KE.ReleaseTriggered);
+		if (state == "dead")
+			knight.SendMessage("Hit", new HitRecord { Type = HitRecord.HitType.KillInstantly, Other = knight });
+		if (state == "time over") {
+			knight.SendMessage("ReceivedHit", HitRecord.HitType.TimeOver);
+			Engine.Step();
+			Assert.Equal(0f, Time.timeScale);
+		}
+		Send(key, key == 7 ? KE.Triggered : KE.ReleaseTriggered);
+		Engine.Run(1f);
+		Assert.Equal(scene, Application.loadedLevel);
+		Assert.False(knight);
+	}
+
+	static GameObject Chain(string path, Transform parent = null)
+	{
+		foreach (string name in path.Split('/')) {
+			var g = new GameObject(name);
+			g.transform.parent = parent;
+			parent = g.transform;
+		}
+		return parent.gameObject;
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void TutorialShownOnceAndAbilitiesGiven(bool completed)
+	{
+		Persistent();
+		P.NewGame();
+		Inv.SetLevelCompleted(6, completed);
+		Engine.LevelLoaded += l => {
+			Knight(true);
+			GameObject popup = Chain("TutorialPopup/Position/Size/tutorial");
+			var animation = popup.AddComponent<Animation>();
+			foreach (string clip in new[] { "enter", "exit" })
+				animation.AddClip(new AnimationClip(clip, 0.1f), clip);
+			Chain("tutorial_image", popup.transform).AddComponent<MeshRenderer>();
+			Add<TutorialController>("Tutorial", t => {
+				t.transform.parent = new GameObject("Jump Tutorial").transform;
+				t.popupMaterial = new Material();
+				t.snapToFloor = false;
+			});
+		};
+		Go(() => P.GoToLevel(0, 0));
+		KnightInventory knight = GameObject.Find("RunningKnight").GetComponent<KnightInventory>();
+		Assert.True(knight.AttackAllowed && !GameObject.Find("Abilities"));
+		Assert.Equal(completed, knight.JumpAllowed);
+		if (!completed) {
+			GameObject.Find("Jump Tutorial/Tutorial").SendMessage("Activate");
+			Engine.Run(0.3f);
+			Assert.True(knight.JumpAllowed && Time.timeScale == 0f && GameObject.Find("TutorialPopup/Position/Size/tutorial"));
+			Send(0);
+			Engine.Run(0.3f);
+			Assert.True(P.TutorialShown && Time.timeScale == 1f);
+			Go(P.ResetLevel);
+		}
+		Assert.False(GameObject.Find("Jump Tutorial"));
+		Assert.True(GameObject.Find("RunningKnight").GetComponent<KnightInventory>().JumpAllowed);
+		Assert.Null(GameObject.Find("TutorialPopup/Position/Size/tutorial"));
+	}
+
+	[Fact]
+	public void StoreOpensEquipsAndCloses()
+	{
+		Persistent();
+		P.NewGame();
+		Engine.LevelLoaded += l => {
+			if (l != 3)
+				return;
+			Knight();
+			Add<StoreManager>("Store", m => {
+				m.sprites = new SpriteDefinition[0];
+				m.spriteParent = new GameObject("Sprites");
+				m.equipArmorSound = Clip("armorSound");
+				m.equipWeaponSound = Clip("weaponSound");
+			});
+		};
+		Go(() => P.GoToLevel(0, 0));
+		Go(P.GoToStore);
+		Assert.Equal("update;store;", platform.log);
+		GameObject store = GameObject.Find("Store");
+		store.SendMessage("PlayEquipSound", "shield");
+		Assert.Contains("weaponSound", Heard());
+		store.SendMessage("PlayEquipSound", "head");
+		Assert.Contains("armorSound", Heard());
+		Engine.RegisterResource("Items/Armor", Nodes("Armor", 1, null)[0].gameObject);
+		store.SendMessage("CommitInventory", "{\"items\":{\"armor\":true}}");
+		Assert.True(Inv.GetEquipped("armor") && GameObject.Find("RunningKnight/attach1/armor"));
+		Send(7);
+		Assert.Equal("cancel", GameObject.Find("UISoundPlayer").audio.clip.name);
+		store.SendMessage("CloseStore");
+		Assert.Equal("update;store;write;exit;hide;", platform.log);
+		Engine.Run(1f);
+		Assert.Equal(6, Application.loadedLevel);
 	}
 }
