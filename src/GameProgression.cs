@@ -1,10 +1,11 @@
 /*
  * Keeps the player's way through the game and moves between its scenes. Four worlds of 13 levels
- * follow the menu scenes, from Constants.Scene.FirstLevel on, and level number 12 of each world is
- * its Knightmare level. Progress is read from and written to InventoryManager under each level's
- * scene index, and MasterOfUnlocking's rules can lock a level on top of the saved flag. Every move
- * ends the music, closes the iris and loads the scene; the load ends as the new scene arrives, and
- * the next frame loads and starts its music and opens the iris again. The lazily created instance lives on its own object, kept across scene loads.
+ * follow the menu scenes, from Constants.Scene.FirstLevel on; level number 11 of a world is its
+ * boss level and 12 its Knightmare level. Progress is read from and written to InventoryManager
+ * under each level's scene index, and MasterOfUnlocking's rules can lock a level on top of the
+ * saved flag. Every move ends the music, closes the iris and loads the scene; the load ends as the
+ * new scene arrives, and the next frame loads and starts its music and opens the iris again. The
+ * lazily created instance lives on its own object, kept across scene loads.
  */
 using UnityEngine;
 using System.Collections;

@@ -319,9 +319,7 @@ public class ProgressionTests : GameTest
 			Assert.Equal(0f, camera.position.z, 3);
 			Assert.NotNull(GameObject.Find("Picker"));
 		}
-		Send(7);
-		Engine.Run(1f);
-		Assert.Equal(2, Application.loadedLevel);
+		Assert.Equal("2:2menuMusic", Go(() => Send(7)));
 	}
 
 	[Theory]
