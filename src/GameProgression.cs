@@ -1,10 +1,11 @@
 /*
  * Keeps the player's way through the game and moves between its scenes. Four worlds of 13 levels
- * follow the menu scenes, from Constants.Scene.FirstLevel on, and level number 12 of each world is
- * its Knightmare level. Progress is read from and written to InventoryManager under each level's
- * scene index, and MasterOfUnlocking's rules can lock a level on top of the saved flag. Every move
- * ends the music, closes the iris, loads the scene, then loads and starts its music and opens the
- * iris again. The lazily created instance lives on its own object, kept across scene loads.
+ * follow the menu scenes, from Constants.Scene.FirstLevel on; level number 11 of a world is its
+ * boss level and 12 its Knightmare level. Progress is read from and written to InventoryManager
+ * under each level's scene index, and MasterOfUnlocking's rules can lock a level on top of the
+ * saved flag. Every move ends the music, closes the iris and loads the scene; the load ends as the
+ * new scene arrives, and the next frame loads and starts its music and opens the iris again. The
+ * lazily created instance lives on its own object, kept across scene loads.
  */
 using UnityEngine;
 using System.Collections;
@@ -36,6 +37,7 @@ public class GameProgression : MonoBehaviour {
 	
 	private bool loadInProgress;
 	private int previousScene = (int)Constants.Scene.Title;
+	private int loadedScene;
 	private int currentWorld;
 	private bool tutorialShown;
 	private CameraTransitionController transition;
@@ -49,6 +51,10 @@ public class GameProgression : MonoBehaviour {
 			}
 			return _instance;
 		}
+	}
+	
+	private void Awake() {
+		loadedScene = Application.loadedLevel;
 	}
 	
 	/// <summary>
@@ -220,40 +226,46 @@ public class GameProgression : MonoBehaviour {
 			}
 		}
 		if(transition) {
+			// A wipe still running would hide the camera, and stop this one, when it ends.
+			while(transition.Animating) {
+				yield return null;
+			}
 			transition.IrisOut();
 			while(transition.Animating) {
 				yield return null;
 			}
 		}
 		
-		if(scene != fromScene) {
-			previousScene = fromScene;
-			tutorialShown = false;
-		}
-		if(scene >= (int)Constants.Scene.FirstLevel) {
-			currentWorld = GetLevelWorld(scene - (int)Constants.Scene.FirstLevel);
-		}
 		Application.LoadLevel(scene);
 		yield return null;
 		
-		// The scene left may have stopped time for a pause or its results.
-		Time.timeScale = 1f;
-		if(scene >= (int)Constants.Scene.FirstLevel) {
-			PlatformTools.Instance.PostLoadOptimize();
-		}
 		music = FindMusicController();
 		if(music) {
 			music.LoadMusic(scene);
 			music.StartMusic();
 		}
-		
 		if(transition) {
 			transition.IrisIn();
-			while(transition.Animating) {
-				yield return null;
-			}
 		}
+	}
+	
+	/// <summary>
+	/// Follows every load, whoever started it, so the cards screen also knows where it was opened.
+	/// </summary>
+	private void OnLevelWasLoaded(int scene) {
+		if(scene != loadedScene) {
+			previousScene = loadedScene;
+			tutorialShown = false;
+		}
+		loadedScene = scene;
 		loadInProgress = false;
+		// The scene left may have stopped time for a pause or its results; a level's
+		// GameFlowController sets its own pace when it starts.
+		Time.timeScale = 1f;
+		if(scene >= (int)Constants.Scene.FirstLevel) {
+			currentWorld = GetLevelWorld(scene - (int)Constants.Scene.FirstLevel);
+			PlatformTools.Instance.PostLoadOptimize();
+		}
 	}
 	
 	private MusicController FindMusicController() {
