@@ -76,10 +76,14 @@ public class GameProgression : MonoBehaviour {
 	
 	/* ********************************************* Game state *************************************************** */
 	
+	/// <summary>
+	/// Starts progress afresh and saves it, so the next start continues this game.
+	/// </summary>
 	public void NewGame() {
 		InventoryManager.Instance.Reset();
 		InventoryManager.Instance.SetLevelLocked((int)Constants.Scene.FirstLevel, false);
 		currentWorld = 0;
+		InventoryManager.Instance.Save();
 	}
 	
 	public void ContinueGame() {

@@ -39,7 +39,7 @@ public class LevelSelectSprites : MonoBehaviour {
 		}
 	}
 	
-	void onEnable() {
+	void OnEnable() {
 		UpdateProgress();
 		
 		// Restore visibility of the Level Select Code when enabling this script
@@ -49,7 +49,7 @@ public class LevelSelectSprites : MonoBehaviour {
 		}
 	}
 	
-	void onDisable() {
+	void OnDisable() {
 		// Hide the Level Select, specifically for quick restart
 		MeshRenderer mesh = (MeshRenderer) GetComponent(typeof(MeshRenderer));
 		if(mesh) {

@@ -32,7 +32,8 @@ namespace UnityEngine
 		/// <summary>The clips started with PlayOneShot, for the host to see what was heard.</summary>
 		public readonly List<AudioClip> oneShots = new List<AudioClip>();
 
-		float elapsed { get { return offset + (playing && !paused ? Time.time - at : 0f); } }
+		/// <summary>Sound plays on real time: the time scale does not slow it.</summary>
+		float elapsed { get { return offset + (playing && !paused ? Time.realtimeSinceStartup - at : 0f); } }
 		public bool isPlaying { get { return playing && !paused && clip != null && (loop || elapsed < clip.length); } }
 		/// <summary>Set while stopped, it is where the next Play starts.</summary>
 		public float time
@@ -42,10 +43,10 @@ namespace UnityEngine
 				if (clip == null) return 0f;
 				return loop && clip.length > 0f ? Mathf.Repeat(elapsed, clip.length) : Mathf.Min(elapsed, clip.length);
 			}
-			set { offset = value; at = Time.time; }
+			set { offset = value; at = Time.realtimeSinceStartup; }
 		}
 		/// <summary>Resumes a paused sound, else starts from the set time (from the start if playing).</summary>
-		public void Play() { if (playing && !paused) offset = 0f; playing = true; paused = false; at = Time.time; }
+		public void Play() { if (playing && !paused) offset = 0f; playing = true; paused = false; at = Time.realtimeSinceStartup; }
 		public void Stop() { playing = paused = false; offset = 0f; }
 		public void Pause() { if (playing && !paused) { offset = elapsed; paused = true; } }
 		public void PlayOneShot(AudioClip c) { oneShots.Add(c); }

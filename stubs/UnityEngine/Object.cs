@@ -207,10 +207,12 @@ namespace UnityEngine
 			return received;
 		}
 
+		/// <summary>An active object by name, or by path "A/B/C" from an object named A ("/A/B/C": A a root).</summary>
 		public static GameObject Find(string path)
 		{
 			string[] parts = path.Trim('/').Split('/');
-			foreach (GameObject root in Engine.Live().Where(g => g.transform.parent == null && g.activeInHierarchy && g.name == parts[0]))
+			bool rooted = path.StartsWith("/");
+			foreach (GameObject root in Engine.Live().Where(g => (!rooted || g.transform.parent == null) && g.activeInHierarchy && g.name == parts[0]))
 			{
 				Transform found = parts.Length == 1 ? root.transform : root.transform.Find(string.Join("/", parts.Skip(1)));
 				if (found != null && found.gameObject.activeInHierarchy) return found.gameObject;
