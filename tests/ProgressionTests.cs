@@ -34,6 +34,8 @@ public class ProgressionTests : GameTest
 		typeof(CameraTransitionController).GetField("animating", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
 	}
 
+	void NewGame() { P.NewGame(); platform.log = ""; }
+
 	/// <summary>An object holding T whose fields are set before its Awake, as a scene holds it.</summary>
 	static T Add<T>(string name, Action<T> set = null) where T : Component
 	{
@@ -122,7 +124,7 @@ public class ProgressionTests : GameTest
 		Engine.LevelLoaded += level => {
 			if (level >= 6) new GameObject("wall").tag = "StaticBackground";
 		};
-		P.NewGame();
+		NewGame();
 		Assert.Equal("1:1menuMusic", Go(P.GoToTitle));
 		P.GoToLevelSelect();
 		Engine.Step();
@@ -149,7 +151,7 @@ public class ProgressionTests : GameTest
 	[Fact]
 	public void CompleteLevelKeepsTheBest()
 	{
-		P.NewGame();
+		NewGame();
 		Load(0, 0);
 		P.CompleteLevel(true, false, 70, GameProgression.Rank.A);
 		P.CompleteLevel(false, true, 50, GameProgression.Rank.C);
@@ -167,7 +169,7 @@ public class ProgressionTests : GameTest
 	[Fact]
 	public void LevelQueriesFollowTheRules()
 	{
-		P.NewGame();
+		NewGame();
 		Assert.False(P.IsLevelLocked(0, 0));
 		Assert.True(P.IsLevelLocked(0, 2));
 		Assert.True(P.IsLevelLocked(1, 0));
@@ -245,7 +247,7 @@ public class ProgressionTests : GameTest
 	public void LevelSelectBuildsBooksAndStartsLevels()
 	{
 		Persistent();
-		P.NewGame();
+		NewGame();
 		Load(0, 0);
 		P.CompleteLevel(false, false, 70, GameProgression.Rank.A);
 		Engine.LevelLoaded += level => { if (level == 2) LevelSelect(); };
@@ -277,7 +279,7 @@ public class ProgressionTests : GameTest
 	public void CardsTurnZoomAndLeave()
 	{
 		Persistent();
-		P.NewGame();
+		NewGame();
 		Inv.SetLevelSecret(6, true);
 		Go(P.GoToLevelSelect);
 		Engine.LevelLoaded += level => {
@@ -377,7 +379,7 @@ public class ProgressionTests : GameTest
 	public void LevelEndSavesShowsAndMoves(int world, int level, int key, string dialogs, int scene)
 	{
 		Persistent();
-		P.NewGame();
+		NewGame();
 		bool secret = key == 10;
 		if (secret)
 			for (int i = 0; i < 13; i++)
@@ -490,7 +492,7 @@ public class ProgressionTests : GameTest
 	public void TutorialShownOnceAndAbilitiesGiven(bool completed)
 	{
 		Persistent();
-		P.NewGame();
+		NewGame();
 		Inv.SetLevelCompleted(6, completed);
 		Engine.LevelLoaded += l => {
 			Knight(true);
@@ -527,7 +529,7 @@ public class ProgressionTests : GameTest
 	public void StoreOpensEquipsAndCloses()
 	{
 		Persistent();
-		P.NewGame();
+		NewGame();
 		Engine.LevelLoaded += l => {
 			if (l != 3)
 				return;

@@ -155,6 +155,7 @@ public class SaveGameTests : GameTest
 		Assert.False(manager.GetLevelLocked(6));
 		Assert.Equal(!debugBuild, GameProgression.Instance.IsLevelLocked(3, 12));
 		Assert.Equal(debugBuild, manager.GetEquipped("armor"));
+		Assert.Contains("\"version\"", PlatformTools.Instance.GetInventory());
 	}
 
 	[Fact]
