@@ -38,7 +38,7 @@ public class MechanicsTests : GameTest
 	[InlineData(Path.LoopType.clamp, 10f)]
 	[InlineData(Path.LoopType.loop, 3f)]
 	[InlineData(Path.LoopType.pingpong, 7f)]
-	public void Path_moves_objects_by_loop_type(Path.LoopType type, float x)
+	public void PathMovesObjectsByLoopType(Path.LoopType type, float x)
 	{
 		Transform box = At(3, 2);
 		Add<Path>(new GameObject(), p => { p.start = At(0); p.end = At(10); p.speed = 5; p.loopType = type; p.attachedObjects = new[] { box }; });
@@ -49,7 +49,7 @@ public class MechanicsTests : GameTest
 	}
 
 	[Fact]
-	public void Path_waits_its_delay_when_started_or_switched_on()
+	public void PathWaitsItsDelayWhenStartedOrSwitchedOn()
 	{
 		Engine.Run(5);
 		Transform box = At(0);
@@ -66,7 +66,7 @@ public class MechanicsTests : GameTest
 	}
 
 	[Fact]
-	public void SineMotion_offsets_smoothly_over_time()
+	public void SineMotionOffsetsSmoothlyOverTime()
 	{
 		Transform t = new GameObject().transform;
 		t.position = new Vector3(0, 5);
@@ -77,7 +77,7 @@ public class MechanicsTests : GameTest
 	}
 
 	[Fact]
-	public void Magnet_switched_on_holds_the_body_until_it_leaves()
+	public void MagnetSwitchedOnHoldsTheBodyUntilItLeaves()
 	{
 		GameObject body = new GameObject();
 		Rigidbody rb = body.AddComponent<Rigidbody>();
@@ -100,7 +100,7 @@ public class MechanicsTests : GameTest
 	}
 
 	[Fact]
-	public void TargetSeeker_eases_the_coin_onto_the_knight()
+	public void TargetSeekerEasesTheCoinOntoTheKnight()
 	{
 		GameObject coin = new GameObject("Coin");
 		Add<TargetSeeker>(coin, s => s.seekTime = 1);
@@ -115,7 +115,7 @@ public class MechanicsTests : GameTest
 	[Theory]
 	[InlineData(false, 1, 0)]
 	[InlineData(true, 0, 1)]
-	public void CollisionActivator_activates_target_or_hit(bool toHit, int target, int hit)
+	public void CollisionActivatorActivatesTargetOrHit(bool toHit, int target, int hit)
 	{
 		Receiver r = new GameObject().AddComponent<Receiver>();
 		Receiver other = new GameObject().AddComponent<Receiver>();
@@ -129,7 +129,7 @@ public class MechanicsTests : GameTest
 	}
 
 	[Fact]
-	public void CollisionToggle_toggles_particles_and_animation_after_delay()
+	public void CollisionToggleTogglesParticlesAndAnimationAfterDelay()
 	{
 		GameObject target = new GameObject();
 		GameObject child = new GameObject();
@@ -155,7 +155,7 @@ public class MechanicsTests : GameTest
 	[Theory]
 	[InlineData(CompoundGate.GateType.Upper)]
 	[InlineData(CompoundGate.GateType.Lower)]
-	public void CompoundGate_shows_one_part(CompoundGate.GateType type)
+	public void CompoundGateShowsOnePart(CompoundGate.GateType type)
 	{
 		GameObject up = new GameObject(), low = new GameObject();
 		Add<CompoundGate>(new GameObject(), g => { g.upper = up; g.lower = low; g.type = type; });
@@ -167,7 +167,7 @@ public class MechanicsTests : GameTest
 	[Theory]
 	[InlineData(12, true)]
 	[InlineData(16, false)]
-	public void ParticleVisibilityManager_emits_near_the_camera(float x, bool emit)
+	public void ParticleVisibilityManagerEmitsNearTheCamera(float x, bool emit)
 	{
 		new GameObject("Game Camera") { tag = "MainCamera" }.transform.position = new Vector3(0, 0, -10);
 		GameObject g = new GameObject();
@@ -179,7 +179,7 @@ public class MechanicsTests : GameTest
 	}
 
 	[Fact]
-	public void StopEmitAfterTime_stops_emitter()
+	public void StopEmitAfterTimeStopsEmitter()
 	{
 		GameObject g = new GameObject();
 		ParticleEmitter e = g.AddComponent<ParticleEmitter>();
@@ -191,7 +191,7 @@ public class MechanicsTests : GameTest
 	}
 
 	[Fact]
-	public void RealTimeAnimator_plays_while_time_is_stopped()
+	public void RealTimeAnimatorPlaysWhileTimeIsStopped()
 	{
 		GameObject g = new GameObject();
 		Animation anim = g.AddComponent<Animation>();
@@ -203,7 +203,7 @@ public class MechanicsTests : GameTest
 	}
 
 	[Fact]
-	public void EffectSpawn_places_effect_on_trigger_bounds()
+	public void EffectSpawnPlacesEffectOnTriggerBounds()
 	{
 		GameObject spark = new GameObject("Spark");
 		GameObject g = new GameObject();
@@ -215,7 +215,7 @@ public class MechanicsTests : GameTest
 	}
 
 	[Fact]
-	public void Billboard_faces_the_camera_upright()
+	public void BillboardFacesTheCameraUpright()
 	{
 		At(3, 2, -10).name = "Game Camera";
 		GameObject g = new GameObject();
@@ -226,7 +226,7 @@ public class MechanicsTests : GameTest
 	}
 
 	[Fact]
-	public void DotShadow_shrinks_with_height_and_hides_off_ground()
+	public void DotShadowShrinksWithHeightAndHidesOffGround()
 	{
 		GameObject ground = new GameObject { layer = (int)Constants.Layers.SolidToPlayer };
 		ground.AddComponent<BoxCollider>().center = new Vector3(0, -0.5f);
@@ -256,7 +256,7 @@ public class MechanicsTests : GameTest
 	}
 
 	[Fact]
-	public void RandomLevel_joins_links_groups_and_recycles_when_entered()
+	public void RandomLevelJoinsLinksGroupsAndRecyclesWhenEntered()
 	{
 		RandomLevelSegment floor = Segment("Floor", Group.Floors, 0), ramp = Segment("Ramp", Group.RaisedFloors, 1);
 		floor.linkSegments = new[] { ramp };
