@@ -1,8 +1,8 @@
 /*
  * The platform services on the device. The saved inventory is kept as text in `PlayerPrefs`, and
- * the graphics quality is the setting saved in `InventoryManager`. The store, results screen,
- * dialogs, social links and achievement screens belong to the device's own side and keep the empty
- * defaults of `PlatformTools`.
+ * the graphics quality is the setting saved in `InventoryManager`, and a link opens through the
+ * engine. The store, results screen, dialogs, social links and achievement screens belong to the
+ * device's own side and keep the empty defaults of `PlatformTools`.
  */
 using UnityEngine;
 
@@ -40,5 +40,10 @@ public class AndroidPlatformTools : PlatformTools
 	{
 		InventoryManager.Instance.SetGraphicsQuality(quality);
 		InventoryManager.Instance.Save();
+	}
+
+	public override void LaunchLink(string link)
+	{
+		Application.OpenURL(link);
 	}
 }

@@ -103,6 +103,7 @@ public class AudioChannelBank: MonoBehaviour
 		AudioSource source = channel.channel;
 		
 		source.volume = volume;
+		source.pan = 0;
 		source.priority = priority;
 		source.clip = clip;
 		

@@ -96,9 +96,8 @@ public class ElasticDragControl : MonoBehaviour
 				// width.
 				float dragOffset = Mathf.Clamp(diff, -1, 1);
 				
-				// Dragging left moves the camera right, so the sign is flipped to look up the pane
-				// on that side.
-				int sign = (int)Mathf.Sign(dragOffset*-1);
+				// Dragging left moves the camera right, so the pane on the right is looked up.
+				int sign = (int)Mathf.Sign(dragOffset);
 				currentTouchPosition.x += dragOffset * GetObjectSelectionDistance(sign);
 			}
 		}

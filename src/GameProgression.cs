@@ -245,6 +245,8 @@ public class GameProgression : MonoBehaviour {
 		
 		music = FindMusicController();
 		if(music) {
+			// A pause in the scene left holds the mixer until it is resumed.
+			music.mixer.Resume();
 			music.LoadMusic(scene);
 			music.StartMusic();
 		}

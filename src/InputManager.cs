@@ -39,6 +39,7 @@ public class InputManager
 
 	private KeyEventType[] keyStatus = new KeyEventType[keyCount];
 	private bool[] reported = new bool[keyCount];
+	private bool[] betweenFrames = new bool[keyCount];
 	private List<Vector2> touchPoints = new List<Vector2>();
 	private List<KeyEventType> touchTypes = new List<KeyEventType>();
 	private List<GUIButton> buttons = new List<GUIButton>();
@@ -57,12 +58,15 @@ public class InputManager
 
 	/// <summary>
 	/// Forgets last frame's touches. Edges last one frame: a key that no source reports again keeps
-	/// its held or up state.
+	/// its held or up state. A key reported between frames counts as reported in this one.
 	/// </summary>
 	public void NextFrame()
 	{
 		for (int i = 0; i < keyCount; i++) {
-			reported[i] = false;
+			reported[i] = betweenFrames[i];
+			betweenFrames[i] = false;
+			if (reported[i])
+				continue;
 			if (keyStatus[i] == KeyEventType.Triggered)
 				keyStatus[i] = KeyEventType.Pressed;
 			else if (keyStatus[i] == KeyEventType.ReleaseTriggered)
@@ -82,6 +86,16 @@ public class InputManager
 		if (!reported[index] || strength[(int)type] > strength[(int)keyStatus[index]])
 			keyStatus[index] = type;
 		reported[index] = true;
+	}
+
+	/// <summary>
+	/// A report that arrives between frames, as the platform's do: it replaces the key's status at
+	/// once and stands through the next frame.
+	/// </summary>
+	public void KeyEventBetweenFrames(KeyType key, KeyEventType type)
+	{
+		keyStatus[(int)key] = type;
+		betweenFrames[(int)key] = true;
 	}
 
 	public KeyEventType GetKeyStatus(KeyType key)

@@ -57,6 +57,7 @@ public class LevelBook : MonoBehaviour {
 		disableNodes(ranks);
 		disableNodes(cards);
 		disableNodes(unlockedNodesKnightmare);
+		disableNodes(lockedNodesKnightmare);
 		disableNodes(ranksKnightmare);
 		disableNodes(cardsKnightmare);
 		coin.gameObject.SetActive(false);

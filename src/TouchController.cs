@@ -129,13 +129,13 @@ public class TouchController : MonoBehaviour
 		var input = InputManager.Instance;
 		externalControllerActive = true;
 		char button1 = state[0];
-		input.KeyEvent(InputManager.KeyType.Button1, KeyEventFromBools((button1 & 1) == 1, (button1 & 2) == 2, (button1 & 4) == 4));
+		input.KeyEventBetweenFrames(InputManager.KeyType.Button1, KeyEventFromBools((button1 & 1) == 1, (button1 & 2) == 2, (button1 & 4) == 4));
 		char button2 = state[1];
-		input.KeyEvent(InputManager.KeyType.Button2, KeyEventFromBools((button2 & 1) == 1, (button2 & 2) == 2, (button2 & 4) == 4));
+		input.KeyEventBetweenFrames(InputManager.KeyType.Button2, KeyEventFromBools((button2 & 1) == 1, (button2 & 2) == 2, (button2 & 4) == 4));
 		char up = state[2];
-		input.KeyEvent(InputManager.KeyType.Up, KeyEventFromBools((up & 1) == 1, (up & 2) == 2, (up & 4) == 4));
+		input.KeyEventBetweenFrames(InputManager.KeyType.Up, KeyEventFromBools((up & 1) == 1, (up & 2) == 2, (up & 4) == 4));
 		char down = state[3];
-		input.KeyEvent(InputManager.KeyType.Down, KeyEventFromBools((down & 1) == 1, (down & 2) == 2, (down & 4) == 4));
+		input.KeyEventBetweenFrames(InputManager.KeyType.Down, KeyEventFromBools((down & 1) == 1, (down & 2) == 2, (down & 4) == 4));
 
 	}
 

@@ -100,10 +100,11 @@ public class AudioTests : GameTest
 		var bell = Src(Make("Bell", 45, g => { }), null, 100);
 		director.PlayOneShot3D(new AudioClip("a", 1), bell, false);
 		director.PlayOneShot3D(new AudioClip("a", 1), bell, false);
+		Engine.Step();
 		director.PlayOneShot(new AudioClip("b", 1), false);
 		Engine.Step();
 		Assert.Equal("b,a", Playing);
-		Assert.Equal(1f, Channels[0].volume);
+		Assert.Equal((1f, 0f), (Channels[0].volume, Channels[0].pan));
 	}
 
 	[Fact]

@@ -61,6 +61,7 @@ public class InputTests : GameTest
 		tc.SendMessage("ExternalControllerAttached");
 		Engine.Step();
 		tc.SendMessage("KeyEventsExternal", "\x03\x00\x00\x04");
+		Engine.Step();
 		Assert.True(Im.GetTriggered(K.Button1) && Im.GetReleaseTriggered(K.Down));
 		Engine.Step();
 		Assert.Equal(E.Pressed, Im.GetKeyStatus(K.Button1));
@@ -201,15 +202,18 @@ public class InputTests : GameTest
 		drag.panes[1].position = new Vector3(10, 0, 0);
 		drag.tensionLengthPercent = 0.3f;
 		drag.clickRadiusPercent = 0.1f;
-		drag.invalidSnapOffset = 10;
+		drag.invalidSnapOffset = 2;
 		drag.clickKey = Constants.ActionKeyMap.Card;
 		var card = Constants.ActionToKey(Constants.ActionKeyMap.Card);
-		Finger(600, 240, TouchPhase.Began);
-		Finger(200, 240, TouchPhase.Moved);
-		Assert.Equal(5, cam.transform.position.x, 3);
-		Finger(200, 240, TouchPhase.Ended);
-		Engine.Run(1);
-		Assert.Equal(10, cam.transform.position.x, 1);
+		// Toward the next pane it moves on; past the last one it is held by invalidSnapOffset.
+		foreach (float held in new float[] { 5, 11 }) {
+			Finger(600, 240, TouchPhase.Began);
+			Finger(200, 240, TouchPhase.Moved);
+			Assert.Equal(held, cam.transform.position.x, 3);
+			Finger(200, 240, TouchPhase.Ended);
+			Engine.Run(1);
+			Assert.Equal(10, cam.transform.position.x, 1);
+		}
 		Finger(400, 240, TouchPhase.Began);
 		Finger(400, 240, TouchPhase.Ended);
 		Assert.True(Im.GetTriggered(card));

@@ -255,6 +255,7 @@ public class ProgressionTests : GameTest
 		SpriteDefinition rank = Object.FindObjectOfType(typeof(LevelSelectSprites)) is LevelSelectSprites s ? s.sprites[0] : null;
 		Assert.True(rank.Visible && rank.CurrentFrame == 2);
 		Assert.Equal(new[] { 1, 1, 0 }, new[] { Count("ranks2(Clone)"), Count("check0(Clone)"), Count("coin0(Clone)") });
+		Assert.False(GameObject.Find("Book/lockedNodesKnightmare0"));
 		AudioSource ui = GameObject.Find("UISoundPlayer").audio;
 		Piece(2).SendMessage("Touch", true);
 		Assert.Equal("buzzer", ui.clip.name);
@@ -452,7 +453,7 @@ public class ProgressionTests : GameTest
 	[InlineData("pause", 7, 2)]
 	[InlineData("pause", 8, 2)]
 	[InlineData("pause", 9, 3)]
-	[InlineData("", 10, 6)]
+	[InlineData("pause", 10, 6)]
 	[InlineData("dead", 6, 6)]
 	[InlineData("time over", 6, 6)]
 	public void FlowKeysLeaveOrRestart(string state, int key, int scene)
@@ -474,6 +475,12 @@ public class ProgressionTests : GameTest
 		Engine.Run(1f);
 		Assert.Equal(scene, Application.loadedLevel);
 		Assert.False(knight);
+		if (state == "pause") {
+			Assert.True(MusicOn);
+			Go(() => P.GoToLevel(0, 1));
+			Send(6, KE.ReleaseTriggered);
+			Assert.False(MusicOn);
+		}
 	}
 
 	static GameObject Chain(string path, Transform parent = null)

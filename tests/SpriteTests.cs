@@ -91,12 +91,6 @@ public class SpriteTests : GameTest
 		Assert.True(root && !sprites);
 	}
 
-	class Links : PlatformTools
-	{
-		public string opened;
-		public override void LaunchLink(string link) { opened = link; }
-	}
-
 	static void Tap(Vector2 at)
 	{
 		Input.SetTouches(new Touch { position = at, phase = TouchPhase.Began });
@@ -110,8 +104,6 @@ public class SpriteTests : GameTest
 	[Fact]
 	public void UpsellSlidesInAndOpensLinkOnPromoKey()
 	{
-		var links = new Links();
-		typeof(PlatformTools).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, links);
 		new GameObject("TouchController").AddComponent<TouchController>();
 		var banner = new GameObject("Upsell");
 		banner.SetActive(false);
@@ -127,7 +119,7 @@ public class SpriteTests : GameTest
 		Engine.Run(0.1f);
 		Assert.Equal(1000, banner.transform.position.x);
 		Tap(new Vector2(600, 60));
-		Assert.Null(links.opened);
+		Assert.Null(Application.lastOpenedURL);
 		var image = new Texture2D(256, 64);
 		float start = Time.time;
 		upsell.LoadImage(image, "https://promo.example/");
@@ -137,6 +129,6 @@ public class SpriteTests : GameTest
 		Engine.Run(0.4f);
 		Assert.Equal(new Vector3(600, 60, 5), banner.transform.position);
 		Tap(new Vector2(600, 60));
-		Assert.Equal("https://promo.example/", links.opened);
+		Assert.Equal("https://promo.example/", Application.lastOpenedURL);
 	}
 }
