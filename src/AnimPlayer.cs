@@ -25,7 +25,7 @@ public class AnimPlayer: MonoBehaviour
 		{
 			sprites[i].Create(spriteMan);
 			if( randomizeStartFrame )
-				sprites[i].SetFrame( (int)(UnityEngine.Random.value*(sprites[i].FrameCount-1)), spriteMan );
+				sprites[i].SetFrame( UnityEngine.Random.Range(0, sprites[i].FrameCount), spriteMan );
 		}
     }
 	

@@ -49,7 +49,7 @@ public class AudioChannelBank: MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Returns null when every channel is busy and none has a priority value below maxPriority; the
+	/// Returns null when every channel is busy and none has a priority value above maxPriority; the
 	/// caller then drops the sound.
 	/// </summary>
 	private ChannelRecord findFreeChannel( int maxPriority )
@@ -74,9 +74,9 @@ public class AudioChannelBank: MonoBehaviour
 			for (int i=0; i<recentlyUsedChannels.Count; i++)
 			{
 				ChannelRecord c = recentlyUsedChannels[i];
-				// Only a strictly lower priority value can be taken over, so a sound never
-				// replaces one with an equal value.
-				if ( c.channel.priority < maxPriority )
+				// Only a strictly higher priority value, a less important sound, can be taken
+				// over, so a sound never replaces one with an equal value.
+				if ( c.channel.priority > maxPriority )
 				{
 					selectedChannel=c;
 					break;

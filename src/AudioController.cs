@@ -91,22 +91,23 @@ public class AudioController : MonoBehaviour
 	public void FadeOut()
 	{
 		if (currentVolume != 0.0)
-			StartCoroutine( AdjustVolume( ) );
+			StartCoroutine( AdjustVolume( -1 ) );
 	}
 	
 	public void FadeIn( )
 	{
 		if (currentVolume != 1)
-			StartCoroutine( AdjustVolume( ) );
+			StartCoroutine( AdjustVolume( 1 ) );
 	}
 	
 	/// <summary>
 	/// Used to smoothly adjust the fade rate of the audio
 	/// </summary>
-	private IEnumerator AdjustVolume()
+	private IEnumerator AdjustVolume(int direction)
 	{
-		// Runs for fadeSpeed seconds, taking off 1/fadeSpeed of full volume per second; with
-		// fadeSpeed 2 and volume 1, volume is 0.5 after one second.
+		// Runs for fadeSpeed seconds, moving 1/fadeSpeed of full volume per second in direction
+		// (1 in, -1 out), and ends at full volume or 0; fading out with fadeSpeed 2 from volume 1,
+		// volume is 0.5 after one second.
 		float startTime = Time.time;
 		
 		this.fading = true;
@@ -127,7 +128,7 @@ public class AudioController : MonoBehaviour
 		
 		while( Time.time < startTime + fadeSpeed)
 		{
-			currentVolume = Mathf.Max(currentVolume - Time.deltaTime/fadeSpeed, 0);
+			currentVolume = Mathf.Clamp01(currentVolume + direction * Time.deltaTime/fadeSpeed);
 			
 			this.source.volume = currentVolume;
 			
@@ -136,8 +137,11 @@ public class AudioController : MonoBehaviour
 			SynchronizePlayback();
 		}
 		
-		// Once the fade ends, LateUpdate stops touching this source.
-		this.soundOff= true;
+		this.currentVolume = direction > 0 ? 1 : 0;
+		this.source.volume = this.currentVolume;
+		
+		// Once a fade out ends, LateUpdate stops touching this source.
+		this.soundOff= this.currentVolume == 0;
 		this.fading = false;
 		
 		if (this.currentVolume == 0)

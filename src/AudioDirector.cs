@@ -114,7 +114,7 @@ public class AudioDirector : MonoBehaviour
 		if (valid)
 		{
 			// Plays at full volume with priority 128, taking over only channels whose priority
-			// value is below 128.
+			// value is above 128.
 			audioBank.PlayOneShot( clip, 1, 128 );		
 
 			lastPlayedTime[clip] = Time.time;

@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class CameraBlockRegion : MonoBehaviour {
 	enum Side {
-		Left, Top, Right, Bottom
+		None, Left, Top, Right, Bottom
 	}
 	
 	FollowCameraScript cameraController;
@@ -42,6 +42,7 @@ public class CameraBlockRegion : MonoBehaviour {
 		
 		float minH = Mathf.Min(leftDist, rightDist);
 		float minV = Mathf.Min(topDist, botDist);
+		changedSide = Side.None;
 		
 		// Ties go to the vertical branch.
 		if (minH < minV) {

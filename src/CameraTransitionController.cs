@@ -11,6 +11,10 @@ public class CameraTransitionController : MonoBehaviour {
 	public TransitionCameraSprites sprites;
 	
 	float maxSize;
+	/// <summary>
+	/// The last wipe asked for; an iris-in that ends while an iris-out waits leaves the camera on.
+	/// </summary>
+	int requestedDirection;
 	
 	/// <summary>
 	/// Static, so every instance waits its turn and only one iris animation runs at a time.
@@ -54,6 +58,7 @@ public class CameraTransitionController : MonoBehaviour {
 	/// reactivates it and shrinks from maxSize to 0.
 	/// </summary>
 	void StartAnimating(int direction) {
+		requestedDirection = direction;
 		if (direction == -1) {
 			gameObject.SetActive(true);
 		}
@@ -109,7 +114,7 @@ public class CameraTransitionController : MonoBehaviour {
 		}
 
 		irisGeometry.SetActive(false);
-		if (direction == 1) {
+		if (direction == 1 && requestedDirection == 1) {
 			gameObject.SetActive(false);
 		}
 		animating = false;

@@ -20,7 +20,7 @@ public class DotShadow : MonoBehaviour {
 	void LateUpdate() {
 		int layerMask = Constants.MakeLayerMask(Constants.Layers.SolidToPlayer, Constants.Layers.SolidToPlayerTriggerTouch, Constants.Layers.RaycastOnly);
 		// Casts along gravity, not world down.
-		var down = Physics.gravity;
+		var down = Physics.gravity.normalized;
 		
 		RaycastHit hit;
 		if (Physics.Raycast(caster.position, down, out hit, maxShadowHeight, layerMask)) {

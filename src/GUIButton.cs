@@ -27,8 +27,7 @@ public class GUIButton : MonoBehaviour {
 		width = originalWidth * xScale;
 		height = originalHeight * yScale;
 		offsetX = originalOffsetX * xScale;
-		// Vertical offset scales with the horizontal factor.
-		offsetY = originalOffsetY * xScale;
+		offsetY = originalOffsetY * yScale;
 		
 		// The hit rect is centred on the button's position, then shifted by the offset.
 		float x = transform.position.x-width/2.0f + offsetX;

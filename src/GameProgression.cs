@@ -230,7 +230,7 @@ public class GameProgression : MonoBehaviour {
 			}
 		}
 		if(transition) {
-			// A wipe still running would hide the camera, and stop this one, when it ends.
+			// A wipe still running ends first, and the load waits for this one to close.
 			while(transition.Animating) {
 				yield return null;
 			}

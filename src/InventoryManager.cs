@@ -237,9 +237,8 @@ public class InventoryManager : MonoBehaviour {
 			// The following upgrades are only applicable for saved data that is older than Version 2.
 			if(currentVersion == 1)
 			{
-				// Shifts every level key from 5 upward by one, e.g. key "5" becomes "6" and "56"
-				// becomes "57"; keys below 5 are dropped, because the rebuilt dictionaries only
-				// hold the shifted range.
+				// Shifts every level key from 5 to 56 upward by one, e.g. key "5" becomes "6" and
+				// "56" becomes "57"; the rebuilt dictionaries start as copies, so other keys stay.
 				int oldIndex = 5;
 				int newIndex = 6;
 				
@@ -247,14 +246,18 @@ public class InventoryManager : MonoBehaviour {
 				// the player had progressed to the pancake derby
 				if(GetLevelCompleted(oldIndex))
 				{
-					Dictionary<string, object> newProgression = new Dictionary<string, object>();
-					Dictionary<string, object> newScores = new Dictionary<string, object>();
-					Dictionary<string, object> newRanks = new Dictionary<string, object>();
+					Dictionary<string, object> newProgression = new Dictionary<string, object>(progression);
+					Dictionary<string, object> newScores = new Dictionary<string, object>(scores);
+					Dictionary<string, object> newRanks = new Dictionary<string, object>(ranks);
 
-					for(int i = 0; i < 52; i++)
+					// From the top down, so each key is cleared before the key below moves into it.
+					for(int i = 51; i >= 0; i--)
 					{
 						string oldKey = (i + oldIndex).ToString();
 						string newKey = (i + newIndex).ToString();
+						newProgression.Remove(oldKey);
+						newScores.Remove(oldKey);
+						newRanks.Remove(oldKey);
 
 						if(progression.ContainsKey(oldKey))
 						{
@@ -913,7 +916,7 @@ public class InventoryManager : MonoBehaviour {
 	
 	/// <summary>
 	/// A missing entry reads as locked; the stored value is what SetWorldLock was given as
-	/// unlocked, so the two sides read the same flag with opposite meanings.
+	/// unlocked.
 	/// </summary>
 	public Boolean GetWorldLock(int worldIndex)
 	{
@@ -921,7 +924,7 @@ public class InventoryManager : MonoBehaviour {
 		Boolean locked = true;
 		if (events.ContainsKey(key))
 		{
-			locked = (Boolean)events[key];
+			locked = !(Boolean)events[key];
 		}
 		return locked;
 	}

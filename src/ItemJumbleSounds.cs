@@ -33,14 +33,13 @@ public class ItemJumbleSounds : MonoBehaviour {
 			// Only one-shot sounds are swapped; looping sounds keep their clip.
 			if (data.soundLoops == false) {
 				if (data.sound) {
-					// Random.value can be exactly 1, so the index can equal soundBank.Length; an
-					// empty soundBank also fails here.
-					int index = (int)(Random.value * soundBank.Length);
+					// An empty soundBank fails here.
+					int index = Random.Range(0, soundBank.Length);
 					data.sound = soundBank[index];
 				}
 
 				if (data.soundAlternate) {
-					int index = (int)(Random.value * soundBank.Length);
+					int index = Random.Range(0, soundBank.Length);
 					data.soundAlternate = soundBank[index];
 				}
 			}

@@ -441,7 +441,7 @@ public class KeyRecorder : MonoBehaviour
             using (Stream file_stream = File.Open(filename, FileMode.Open))
             {
                 BinaryFormatter binary_formatter = new BinaryFormatter();
-                // If the read fails, eventList stays null and playback will fail when it uses it.
+                // If the read fails, playback plays an empty list.
                 eventList = (List<EventEntry>)binary_formatter.Deserialize(file_stream);
                 Logger.Log("Event log read " + eventList.Count + " events.");
             }
@@ -449,6 +449,7 @@ public class KeyRecorder : MonoBehaviour
         catch (IOException e)
         {
             Logger.Log("Event log read failed: " + e);
+            eventList = new List<EventEntry>();
         }
     }
 	

@@ -28,7 +28,7 @@ public class KnightAccelerator : MonoBehaviour {
 	
 	void Update() {
 		// A rate of zero or less leaves the multiplier untouched.
-		if (rate > 0.0f) {
+		if (rate > 0.0f && playerMotion) {
 			speed += Time.deltaTime * rate;
 			playerMotion.SetSpeedMultiplier(speed);
 		}

@@ -19,6 +19,11 @@ public class Magnet : MonoBehaviour {
 	/// enter or exit event.
 	/// </summary>
 	private bool justChanged = false;
+	/// <summary>
+	/// Set once a staying collider has been told of the switch; Update, which follows every
+	/// collider's OnTriggerStay, then clears justChanged.
+	/// </summary>
+	private bool changeSent = false;
 	
 	// Use this for initialization
 	void Start () {
@@ -29,6 +34,10 @@ public class Magnet : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
+		if(changeSent) {
+			justChanged = false;
+			changeSent = false;
+		}
 	}
 	
 	/// <summary>
@@ -58,14 +67,14 @@ public class Magnet : MonoBehaviour {
 	/// <param name="other">The other Collider involved in this collision.</param>
 	void OnTriggerStay(Collider other) {
 		// Switching off while a collider is inside withdraws the point here, because OnTriggerExit
-		// sends nothing while off. The flag clears after the first staying collider is handled.
+		// sends nothing while off. Every collider staying in that physics step is handled.
 		if(justChanged) {
 			if(on) {
 				other.SendMessage("AddAttachmentPoint", magnetPoint, SendMessageOptions.DontRequireReceiver);
 			} else {
 				other.SendMessage("RemoveAttachmentPoint", magnetPoint, SendMessageOptions.DontRequireReceiver);
 			}
-			justChanged = false;
+			changeSent = true;
 		}
 	}
 	

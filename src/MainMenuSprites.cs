@@ -31,9 +31,7 @@ public class MainMenuSprites : MonoBehaviour
 			sprites[i].Create(spriteMan);
 			if (randomizeStartFrame)
 			{
-				// FrameCount - 1 is scaled by a value in [0,1), so the cast nearly never yields
-				// the last frame.
-				sprites[i].SetFrame((int)(Random.value * (sprites[i].FrameCount - 1)), spriteMan);
+				sprites[i].SetFrame(Random.Range(0, sprites[i].FrameCount), spriteMan);
 			}
 		}
 	}

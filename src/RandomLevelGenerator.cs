@@ -30,6 +30,10 @@ public class RandomLevelGenerator : MonoBehaviour
 	/// for reuse.
 	/// </summary>
 	private Dictionary<string, ArrayList> pool = new Dictionary<string, ArrayList>();
+	/// <summary>
+	/// Bounds the random draws for one segment, for when no candidate has a free instance.
+	/// </summary>
+	private const int maxDraws = 100;
 
 	public void Awake()
 	{
@@ -139,10 +143,11 @@ public class RandomLevelGenerator : MonoBehaviour
 		RandomLevelSegment nextSegment = null;
 		// Drawn once per call and reused on every retry. For example, with `linkSegmentFrequency`
 		// 0.3 and a draw of 0.2, a segment that has links keeps choosing among its links until one
-		// has a free instance.
+		// has a free instance. After maxDraws draws without one, nothing is appended.
 		float linearProbability = Random.value;
+		int draws = 0;
 		
-		while (nextSegment == null)
+		while (nextSegment == null && draws++ < maxDraws)
 		{
 			if ( segment.HasLinkedSegment() && linearProbability < linkSegmentFrequency)
 			{

@@ -127,7 +127,7 @@ public class SpriteDefinition
 	{
 		float t = time;
 		int frame = -1;
-		if (time > duration)
+		if (time >= duration)
 		{
 			if (animation.playMode == PlayMode.Loop)
 			{

@@ -44,9 +44,8 @@ public class TouchOrbit : MonoBehaviour
 	void UpdatePosition()
 	{
 		Vector3 newPosition = transform.position;
-		// Position is set relative to the world origin, not to lookAt.
-		newPosition.x = Mathf.Sin(angle) * radius;
-		newPosition.z = Mathf.Cos(angle) * radius;
+		newPosition.x = lookAt.position.x + Mathf.Sin(angle) * radius;
+		newPosition.z = lookAt.position.z + Mathf.Cos(angle) * radius;
 		transform.position = newPosition;
 		Vector3 orbitDirection = (lookAt.position - transform.position).normalized;
 		Vector3 upAxis = Vector3.Cross(orbitDirection, transform.up);

@@ -63,7 +63,9 @@ public class AudioTests : GameTest
 		director.PlayOneShot(b, false);
 		director.PlayOneShot(new AudioClip("c", 1), false);
 		Assert.Equal("a,b", Playing);
-		director.PlayOneShot(new AudioClip("d", 1), Src(player, null, 200), false);
+		director.PlayOneShot(new AudioClip("e", 1), Src(player, null, 200), false);
+		Assert.Equal("a,b", Playing);
+		director.PlayOneShot(new AudioClip("d", 1), Src(player, null, 50), false);
 		Assert.Equal("d,b", Playing);
 		Engine.Run(0.5f);
 		Sound(false);
@@ -97,7 +99,7 @@ public class AudioTests : GameTest
 	public void TwoDSoundTakingOver3DChannelIsNotFalledOff()
 	{
 		player.transform.position = new Vector3(50, 0, 0);
-		var bell = Src(Make("Bell", 45, g => { }), null, 100);
+		var bell = Src(Make("Bell", 45, g => { }), null, 200);
 		director.PlayOneShot3D(new AudioClip("a", 1), bell, false);
 		director.PlayOneShot3D(new AudioClip("a", 1), bell, false);
 		Engine.Step();
@@ -125,6 +127,16 @@ public class AudioTests : GameTest
 		Assert.Equal(near.time, far.time, 3);
 		Assert.Equal(1f, far.time, 1);
 		Assert.Equal(0.8f, far.volume, 4);
+		var fader = far.GetComponent<AudioController>();
+		fader.FadeOut();
+		Engine.Run(0.7f);
+		Engine.Step(0.5f);
+		Assert.False(far.isPlaying);
+		Engine.Step();
+		fader.FadeIn();
+		Engine.Run(0.5f);
+		Assert.True(far.isPlaying);
+		Assert.Equal(0.5f, far.volume, 1);
 	}
 
 	[Fact]

@@ -208,6 +208,13 @@ public class CameraTests : GameTest
 		Assert.InRange(iris.transform.localScale.x, 1, 800);
 		Engine.Run(0.4f);
 		Assert.False(t.activeSelf || iris.activeSelf || c.Animating);
+		c.IrisOut();
+		Engine.Run(0.6f);
+		c.IrisIn();
+		Engine.Run(0.3f);
+		c.IrisOut();
+		Engine.Run(0.4f);
+		Assert.True(t.activeSelf && iris.activeSelf && c.Animating);
 		c.ShowPlayButton();
 		Assert.True(sprites.sprites[0].Visible && sprites.sprites[0].Position.activeSelf);
 	}

@@ -107,6 +107,10 @@ public class InputTests : GameTest
 		button.gameObject.SetActive(false);
 		Finger(100, 100, TouchPhase.Began);
 		Assert.Equal(E.None, Im.GetKeyStatus(K.Button1));
+		button.gameObject.SetActive(true);
+		button.UnregisterButton();
+		Finger(110, 110, TouchPhase.Moved);
+		Assert.Equal(E.None, Im.GetKeyStatus(K.Button1));
 	}
 
 	static LevelSelectButton Piece(int index, float z, Constants.Layers layer)
@@ -147,8 +151,9 @@ public class InputTests : GameTest
 	public void TouchOrbitTurnsAndZooms()
 	{
 		Make<TouchController>("TouchController");
-		var orbit = Make<TouchOrbit>("Orbit", 0, 2, 10);
+		var orbit = Make<TouchOrbit>("Orbit", 5, 2, 10);
 		orbit.lookAt = new GameObject("Centre").transform;
+		orbit.lookAt.position = new Vector3(5, 0, 0);
 		orbit.rotationSpeed = 1;
 		orbit.zoomSpeed = 10;
 		orbit.minRadius = 5;
@@ -156,11 +161,11 @@ public class InputTests : GameTest
 		Finger(400, 240, TouchPhase.Began);
 		Finger(300, 260, TouchPhase.Moved);
 		var p = orbit.transform.position;
-		Assert.Equal(Mathf.Sin(-2) * 6, p.x, 3);
+		Assert.Equal(5 + Mathf.Sin(-2) * 6, p.x, 3);
 		Assert.Equal(Mathf.Cos(-2) * 6, p.z, 3);
 		Finger(300, 400, TouchPhase.Moved);
 		p = orbit.transform.position;
-		Assert.Equal(5, new Vector2(p.x, p.z).magnitude, 3);
+		Assert.Equal(5, new Vector2(p.x - 5, p.z).magnitude, 3);
 	}
 
 	[Fact]

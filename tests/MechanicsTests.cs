@@ -83,6 +83,10 @@ public class MechanicsTests : GameTest
 		Rigidbody rb = body.AddComponent<Rigidbody>();
 		Collider col = body.AddComponent<BoxCollider>();
 		body.AddComponent<MagnetManager>();
+		GameObject other = new GameObject();
+		Rigidbody rb2 = other.AddComponent<Rigidbody>();
+		Collider col2 = other.AddComponent<BoxCollider>();
+		other.AddComponent<MagnetManager>();
 		GameObject m = new GameObject("Magnet");
 		Add<Magnet>(m, g => { g.magnetPoint = At(0, 10, 0, m.transform); g.magnetParent = m; g.defaultOn = false; });
 		GameObject toggle = new GameObject();
@@ -92,7 +96,8 @@ public class MechanicsTests : GameTest
 		Assert.True(rb.useGravity);
 		toggle.SendMessage("OnTriggerEnter", col);
 		m.SendMessage("OnTriggerStay", col);
-		Assert.False(rb.useGravity);
+		m.SendMessage("OnTriggerStay", col2);
+		Assert.False(rb.useGravity || rb2.useGravity);
 		Engine.Run(1);
 		Assert.True(body.transform.position.y > 5);
 		m.SendMessage("OnTriggerExit", col);
@@ -271,5 +276,9 @@ public class MechanicsTests : GameTest
 		var live = UnityEngine.Object.FindObjectsOfType(typeof(RandomLevelSegment)).Cast<RandomLevelSegment>().Where(s => s.gameObject.activeSelf && s.name != "Start" && s != trigger);
 		Assert.Equal(new[] { "Ramp0", "Ramp1", "Ramp2", "Ramp3", "Ramp4" }, live.OrderBy(s => s.transform.position.x).Select(s => s.name + s.transform.position.y));
 		Assert.Equal(8f, live.Min(s => s.transform.position.x));
+		RandomLevelSegment shortTrigger = Segment("Trigger", Group.None, 0, false);
+		Add<RandomLevelGenerator>(new GameObject(), r => { r.segments = new[] { floor, ramp }; r.startObject = Segment("Start", Group.Floors, 0, false); r.recycleTrigger = shortTrigger; r.linkSegmentFrequency = 1; r.segmentBlockSize = 2; r.poolSize = 1; });
+		Engine.Step();
+		Near(new Vector3(12, 1), shortTrigger.transform.position);
 	}
 }

@@ -234,6 +234,7 @@ public class ProgressionTests : GameTest
 		});
 		LevelSelectSprites sprites = Add<LevelSelectSprites>("Sprites", s => {
 			s.spriteMan = s.gameObject.AddComponent<SpriteManager>();
+			s.gameObject.AddComponent<MeshRenderer>();
 			s.alternateAndroidMaterial = new Material { mainTexture = new Texture2D(64, 64) };
 			s.sprites = new[] { Sprite("Rank1") };
 		});
@@ -252,8 +253,13 @@ public class ProgressionTests : GameTest
 		P.CompleteLevel(false, false, 70, GameProgression.Rank.A);
 		Engine.LevelLoaded += level => { if (level == 2) LevelSelect(); };
 		Go(P.GoToLevelSelect);
-		SpriteDefinition rank = Object.FindObjectOfType(typeof(LevelSelectSprites)) is LevelSelectSprites s ? s.sprites[0] : null;
+		var shelf = (LevelSelectSprites)Object.FindObjectOfType(typeof(LevelSelectSprites));
+		SpriteDefinition rank = shelf.sprites[0];
 		Assert.True(rank.Visible && rank.CurrentFrame == 2);
+		shelf.enabled = false;
+		Assert.False(shelf.renderer.enabled);
+		shelf.enabled = true;
+		Assert.True(shelf.renderer.enabled);
 		Assert.Equal(new[] { 1, 1, 0 }, new[] { Count("ranks2(Clone)"), Count("check0(Clone)"), Count("coin0(Clone)") });
 		Assert.False(GameObject.Find("Book/lockedNodesKnightmare0"));
 		AudioSource ui = GameObject.Find("UISoundPlayer").audio;

@@ -50,12 +50,14 @@ public class SaveGameTests : GameTest
 		manager.SetSoundOn(false);
 		manager.SetCloudEnabled(true);
 		manager.SetWallet(40);
+		manager.SetWorldLock(1, true);
 		string json = manager.SerializeInventory();
 
 		InventoryManager loaded = Manager();
 		loaded.DeserializeInventory(json);
 		Assert.Equal(json, loaded.SerializeInventory());
 		Assert.True(loaded.GetEquipped("armor") && loaded.GetLevelCompleted(7) && loaded.GetCloudEnabled());
+		Assert.True(!loaded.GetWorldLock(1) && loaded.GetWorldLock(2));
 		Assert.Equal(PlatformTools.GraphicsQuality.Low, loaded.GetGraphicsQuality());
 		Assert.Equal(50f, loaded.GetAchievementStatus("a"));
 	}
@@ -67,7 +69,7 @@ public class SaveGameTests : GameTest
 		manager.DeserializeInventory(J("{'wallet':'1000','items':{'armor':false},'progression':{'5':3,'9':1,'2':1},'scores':{'5':500},'events':{'-1':true,'-2':true}}"));
 
 		Assert.True(manager.GetLevelCompleted(6) && !manager.GetLevelLocked(10));
-		Assert.True(manager.GetLevelLocked(2) && manager.GetLevelLocked(9));
+		Assert.True(!manager.GetLevelLocked(2) && manager.GetLevelLocked(9) && !manager.GetLevelCompleted(5));
 		Assert.Equal(500, manager.GetLevelScore(6));
 		Assert.Equal(1000, manager.GetWallet());
 		// earned 500 - 800 for the armor; the 1300 above it is logged
