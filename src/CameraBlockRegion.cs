@@ -24,7 +24,7 @@ public class CameraBlockRegion : MonoBehaviour {
 	void OnTriggerEnter(Collider hit) {
 		Logger.Log("enter!");
 		
-		Vector3 player = hit.gameObject.transform.position;
+		Vector3 playerPosition = hit.gameObject.transform.position;
 		float xMin = collider.bounds.min.x;
 		float xMax = collider.bounds.max.x;
 		float yMax = collider.bounds.max.y;
@@ -33,7 +33,7 @@ public class CameraBlockRegion : MonoBehaviour {
 		Rect scrollBounds = cameraController.ScrollBounds;
 		
 		// Calculate closest point on box
-		Vector3 closestPoint = collider.ClosestPointOnBounds(player);
+		Vector3 closestPoint = collider.ClosestPointOnBounds(playerPosition);
 		
 		float leftDist = Mathf.Abs(closestPoint.x - xMin);
 		float rightDist = Mathf.Abs(closestPoint.x - xMax);

@@ -26,12 +26,12 @@ public class ElasticDragControl : MonoBehaviour
 	Vector3 snapPosition;
 	int currentPane;
 	
-	Vector3 touchDownWorld;
+	Vector3 touchDownViewport;
 	Vector3 currentTouchPosition;
 	
 	bool touchDown;
 	
-	float touchDownTime;
+	float snapStartTime;
 	
 	bool clickPending;
 	
@@ -79,7 +79,7 @@ public class ElasticDragControl : MonoBehaviour
 				Vector3 pos = cameraComponent.ScreenToViewportPoint(point);
 				
 				touchDown = true;
-				touchDownWorld = pos;
+				touchDownViewport = pos;
 			}
 		}
 		else if (input.GetTouchPressed(0) && !blocked)
@@ -91,7 +91,7 @@ public class ElasticDragControl : MonoBehaviour
 				
 				currentTouchPosition = snapPosition;
 				
-				float diff = touchDownWorld.x - pos.x;
+				float diff = touchDownViewport.x - pos.x;
 				// Viewport coordinates span 0 to 1, so the clamp limits a drag to one full pane
 				// width.
 				float dragOffset = Mathf.Clamp(diff, -1, 1);
@@ -105,7 +105,7 @@ public class ElasticDragControl : MonoBehaviour
 		{
 			if (touchDown)
 			{
-				touchDownTime = Time.time;
+				snapStartTime = Time.time;
 				
 				float xOffset = currentTouchPosition.x - snapPosition.x;
 				int sign = (int)Mathf.Sign(xOffset);
@@ -151,7 +151,7 @@ public class ElasticDragControl : MonoBehaviour
 			{
 				// The blend factor grows with time since release, so the camera eases toward the
 				// snap position.
-				float factor = Mathfx.Sinerp(0, 1, Time.time-touchDownTime);
+				float factor = Mathfx.Sinerp(0, 1, Time.time-snapStartTime);
 				currentTouchPosition.x = Mathf.Lerp(currentTouchPosition.x, snapPosition.x, factor);
 				cameraObject.transform.position = currentTouchPosition;
 			}
@@ -189,7 +189,7 @@ public class ElasticDragControl : MonoBehaviour
 		// camera is.
 		currentTouchPosition.x = cameraComponent.transform.position.x;
 		snapPosition.x = panes[paneIndex].position.x;
-		touchDownTime = Time.time;
+		snapStartTime = Time.time;
 		currentPane = paneIndex;
 	}
 	

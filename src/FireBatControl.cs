@@ -105,18 +105,18 @@ public class FireBatControl : MonoBehaviour
 				}
 				// Closer players shrink the orbit and lift the bat, e.g. at half
 				// viewPlayerDistance the radius halves and it rises half of preDiveVerticalOffset.
-				float distOffset = xDistance / viewPlayerDistance;
-				float dist = distOffset*orbitRadius;
+				float distanceRatio = xDistance / viewPlayerDistance;
+				float dist = distanceRatio*orbitRadius;
 				offset *= dist;
-				offset.y = (1.0f-distOffset)*preDiveVerticalOffset;
+				offset.y = (1.0f-distanceRatio)*preDiveVerticalOffset;
 			}
 			else
 			{
 				offset *= orbitRadius;
 			}
 			
-			float wh = Mathf.Cos(Time.time*noiseFrequency);
-			offset.y += wh*noiseMagnitude;
+			float noise = Mathf.Cos(Time.time*noiseFrequency);
+			offset.y += noise*noiseMagnitude;
 			
 			transform.position = centerPoint + offset;
 			

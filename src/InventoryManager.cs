@@ -216,12 +216,12 @@ public class InventoryManager : MonoBehaviour {
     {
         // Seconds since 1970
         TimeSpan t = DateTime.UtcNow - new DateTime(1970, 1, 1);
-        int cl15 = (int)t.TotalSeconds;
+        int seconds = (int)t.TotalSeconds;
 
         // Random bits shifted up by 15 and combined with the time
         int r = UnityEngine.Random.Range(0, 65546);
         r <<= 15;
-        int guid = cl15 | r;
+        int guid = seconds | r;
 
         return guid;
     }
@@ -717,9 +717,9 @@ public class InventoryManager : MonoBehaviour {
     /// </summary>
     public void AwardExternal(string amount)
     {
-        int i = int.Parse(amount);
-        AwardPoints(i);
-        AddAdjustment(i);
+        int coins = int.Parse(amount);
+        AwardPoints(coins);
+        AddAdjustment(coins);
         Logger.Log("AwardExternal: " + amount);
         Save();
     }
@@ -759,9 +759,9 @@ public class InventoryManager : MonoBehaviour {
 
     public void EarnedPointsExternal(string amount)
     {
-        int i = int.Parse(amount);
-        AwardPoints(i);
-        AddAdjustment(i);
+        int coins = int.Parse(amount);
+        AwardPoints(coins);
+        AddAdjustment(coins);
         Logger.Log("EarnedPointsExternal: " + amount);
         Save();
     }

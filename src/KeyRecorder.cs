@@ -311,13 +311,13 @@ public class KeyRecorder : MonoBehaviour
 				// On the first frame the motion is swapped for a dummy that keeps the two volume
 				// settings, and the animation, camera follow and physics are switched off so they
 				// do not fight the recorded values.
-				DummyKnightMotion dummySword = player.AddComponent<DummyKnightMotion>();
-				KnightMotion sword = player.GetComponent<KnightMotion>();
-				dummySword.shieldUpVolume = sword.shieldUpVolume;
-				dummySword.swordVolume = sword.swordVolume;
+				DummyKnightMotion dummyMotion = player.AddComponent<DummyKnightMotion>();
+				KnightMotion motion = player.GetComponent<KnightMotion>();
+				dummyMotion.shieldUpVolume = motion.shieldUpVolume;
+				dummyMotion.swordVolume = motion.swordVolume;
 				playerAudio = player.GetComponent<AudioMixer>();
 				
-				Destroy(sword);
+				Destroy(motion);
 				Destroy(player.GetComponent<KnightAnimation>());
 				Destroy(Camera.main.GetComponent<FollowCameraScript>());
 				player.rigidbody.isKinematic = true;

@@ -64,39 +64,39 @@ public class LevelSelectSprites : MonoBehaviour {
 			// Names without a trailing digit are left untouched.
 			char last = name[name.Length - 1];
 			if(last >= '0' && last <= '9') {
-				int num1 = (last - '0');
-				int num2 = 0;
-				// Example: "Coins12" gives num1 = 2 and num2 = 12, which becomes index 11; "Lock3"
+				int lastDigit = (last - '0');
+				int level = 0;
+				// Example: "Coins12" gives lastDigit = 2 and level = 12, which becomes index 11; "Lock3"
 				// becomes 2.
 				if(name[name.Length - 2] >= '0' && name[name.Length - 2] <= '9') {
-					num2 = ((name[name.Length - 2] - '0') * 10) + num1;
+					level = ((name[name.Length - 2] - '0') * 10) + lastDigit;
 				} else {
-					num2 = num1;
+					level = lastDigit;
 				}
 				
 				// Level number is now known
-				num2--;
+				level--;
 				
 				GameProgression progress = GameProgression.Instance;
 				
 				if(name.StartsWith("Number")) {
-					if(progress.IsLevelLocked(currentWorld, num2)) {
+					if(progress.IsLevelLocked(currentWorld, level)) {
 						sprites[i].Hide();
 					} else {
 						sprites[i].Show();
 					}
 				} else if(name.StartsWith("Lock")) {
-					if(progress.IsLevelLocked(currentWorld, num2)) {
+					if(progress.IsLevelLocked(currentWorld, level)) {
 						sprites[i].Show();
 					} else {
 						sprites[i].Hide();
 					}
 				} else if(name.StartsWith("Completed")) {
-					if(progress.IsLevelLocked(currentWorld, num2)) {
+					if(progress.IsLevelLocked(currentWorld, level)) {
 						sprites[i].Hide();
 					} else {
 						sprites[i].Show();
-						if(progress.IsLevelCompleted(currentWorld, num2)) {
+						if(progress.IsLevelCompleted(currentWorld, level)) {
 							// Frame 0 marks the achievement and frame 1 its absence; Coins and
 							// Secret follow the same rule.
 							sprites[i].SetFrame(0, spriteMan);
@@ -105,22 +105,22 @@ public class LevelSelectSprites : MonoBehaviour {
 						}
 					}
 				} else if(name.StartsWith("Coins")) {
-					if(progress.IsLevelLocked(currentWorld, num2)) {
+					if(progress.IsLevelLocked(currentWorld, level)) {
 						sprites[i].Hide();
 					} else {
 						sprites[i].Show();
-						if(progress.AreLevelCoinsCollected(currentWorld, num2)) {
+						if(progress.AreLevelCoinsCollected(currentWorld, level)) {
 							sprites[i].SetFrame(0, spriteMan);
 						} else {
 							sprites[i].SetFrame(1, spriteMan);
 						}
 					}
 				} else if(name.StartsWith("Secret")) {
-					if(progress.IsLevelLocked(currentWorld, num2)) {
+					if(progress.IsLevelLocked(currentWorld, level)) {
 						sprites[i].Hide();
 					} else {
 						sprites[i].Show();
-						if(progress.IsLevelSecretCollected(currentWorld, num2)) {
+						if(progress.IsLevelSecretCollected(currentWorld, level)) {
 							sprites[i].SetFrame(0, spriteMan);
 						} else {
 							sprites[i].SetFrame(1, spriteMan);
@@ -130,11 +130,11 @@ public class LevelSelectSprites : MonoBehaviour {
 					
 					// Rank shows only for unlocked, completed levels, using the rank's enum value
 					// as the frame; values outside 0 to 3 leave the sprite as it was.
-					if(progress.IsLevelLocked(currentWorld, num2) || !progress.IsLevelCompleted(currentWorld, num2)) {
+					if(progress.IsLevelLocked(currentWorld, level) || !progress.IsLevelCompleted(currentWorld, level)) {
 						sprites[i].Hide();
-					} else if(progress.IsLevelCompleted(currentWorld, num2)) {
+					} else if(progress.IsLevelCompleted(currentWorld, level)) {
 						
-						int rankFrame = (int)progress.GetLevelRank(currentWorld, num2);
+						int rankFrame = (int)progress.GetLevelRank(currentWorld, level);
 						
 						if(rankFrame >= 0 && rankFrame < 4) {
 							sprites[i].Show();

@@ -49,13 +49,13 @@ public class MagnetManager : MonoBehaviour
 			
 			// Offset from this object to the wobbled center; it is used both as the force and as
 			// the step length, so a far target pulls harder and moves faster.
-			Vector3 v3 = attachPointCenterPosition + noise - transform.position;
+			Vector3 toCenter = attachPointCenterPosition + noise - transform.position;
 			
-			rigidbody.AddForce(v3 * attractSpeed);
+			rigidbody.AddForce(toCenter * attractSpeed);
 			
 			// MoveTowards never passes the target, so this direct step cannot overshoot even when
 			// smoothMultiplier is large.
-			transform.position = Vector3.MoveTowards(transform.position, attachPointCenterPosition + noise, v3.magnitude * smoothMultiplier * Time.deltaTime);
+			transform.position = Vector3.MoveTowards(transform.position, attachPointCenterPosition + noise, toCenter.magnitude * smoothMultiplier * Time.deltaTime);
 			
 			// slow down over time and avoid oscillation
 			Vector3 simpleDrag = rigidbody.velocity.normalized * dragSpeed;

@@ -171,21 +171,21 @@ public class PlatformTools
         // `SetLightingQuality` is the one that runs.
         PlatformTools.Instance.SetLightingQuality(PlatformTools.LightingQuality.Normal);
 
-        GameObject[] staticBoost = GameObjectUtil.CollectStaticMeshes();
+        GameObject[] staticMeshes = GameObjectUtil.CollectStaticMeshes();
         // When no static meshes are found, no root object is created and nothing is batched.
-        if (staticBoost.Length > 0)
+        if (staticMeshes.Length > 0)
         {
             // create container for all the meshes
             GameObject staticRoot = new GameObject("staticRoot");
             staticRoot.transform.position = Vector3.zero;
 
             // parent all the meshes into the new root
-            for (int i = 0; i < staticBoost.Length; ++i)
+            for (int i = 0; i < staticMeshes.Length; ++i)
             {
                 // Reparenting is needed because `StaticBatchingUtility.Combine` batches only the
                 // children of the root it is given. The root sits at the origin so the combined
                 // geometry keeps its world placement.
-                staticBoost[i].transform.parent = staticRoot.transform;
+                staticMeshes[i].transform.parent = staticRoot.transform;
             }
 
             // combine them into static batches

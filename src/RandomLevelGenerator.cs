@@ -64,12 +64,12 @@ public class RandomLevelGenerator : MonoBehaviour
 					ArrayList segmentPool = new ArrayList();
 					for (int j = 0; j < poolSize; ++j)
 					{
-						GameObject example = Object.Instantiate(segment.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
+						GameObject clone = Object.Instantiate(segment.gameObject, Vector3.zero, Quaternion.identity) as GameObject;
 						// Renames the clone to the prefab's name, removing Unity's "(Clone)"
 						// suffix, so that recycling by `gameObject.name` finds the same pool key.
-						example.name = segment.gameObject.name;
-						segmentPool.Add(example);
-						example.SetActive(false);
+						clone.name = segment.gameObject.name;
+						segmentPool.Add(clone);
+						clone.SetActive(false);
 					}
 					pool[segment.gameObject.name] = segmentPool;
 				}

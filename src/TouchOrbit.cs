@@ -48,11 +48,11 @@ public class TouchOrbit : MonoBehaviour
 		newPosition.z = lookAt.position.z + Mathf.Cos(angle) * radius;
 		transform.position = newPosition;
 		Vector3 orbitDirection = (lookAt.position - transform.position).normalized;
-		Vector3 upAxis = Vector3.Cross(orbitDirection, transform.up);
+		Vector3 sideOffset = Vector3.Cross(orbitDirection, transform.up);
 		// The look point is shifted sideways by offset times radius, so the offset grows with
 		// distance.
-		upAxis *= offset * radius;
-		transform.LookAt(lookAt.position + upAxis);
+		sideOffset *= offset * radius;
+		transform.LookAt(lookAt.position + sideOffset);
 	}
 
 	private Vector2 lastTouchPosition;
