@@ -29,7 +29,7 @@ public class ItemActivateRadius : MonoBehaviour
 		GameObject player = GameObject.FindWithTag("Player");
 		if(player)
 		{
-			motion = (KnightMotion) player.GetComponent<KnightMotion>();
+			motion = player.GetComponent<KnightMotion>();
 		}
 
 		// The camera is looked up only when shaking is configured; a scene without a
@@ -37,7 +37,7 @@ public class ItemActivateRadius : MonoBehaviour
 		if(shakeMagnitude != 0)
 		{
 			GameObject camera = GameObject.FindWithTag("MainCamera");
-			gameCamera = (FollowCameraScript) camera.GetComponent<FollowCameraScript>();
+			gameCamera = camera.GetComponent<FollowCameraScript>();
 		}
 	}
 	

@@ -16,7 +16,7 @@ public class ItemCoinMagnetShield : MonoBehaviour
 		GameObject player = GameObject.FindWithTag("Player");
 		if(player)
 		{
-			motion = (KnightMotion) player.GetComponent<KnightMotion>();
+			motion = player.GetComponent<KnightMotion>();
 		}
 	}
 	

@@ -23,7 +23,7 @@ public class ItemFreezeEnemies : MonoBehaviour
 		GameObject player = GameObject.FindWithTag("Player");
 		if(player)
 		{
-			motion = (KnightMotion) player.GetComponent<KnightMotion>();
+			motion = player.GetComponent<KnightMotion>();
 		}
 	}
 

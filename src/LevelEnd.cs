@@ -68,7 +68,7 @@ public class LevelEnd : MonoBehaviour {
 
 		GameObject music = GameObject.Find("Music Controller");
 		if(music) {
-			MusicController musicController = music.GetComponent<MusicController>() as MusicController;
+			MusicController musicController = music.GetComponent<MusicController>();
 			musicController.PlayVictory();
 		}
 		
