@@ -155,8 +155,7 @@ public class AudioChannelBank: MonoBehaviour
 
 		// Counts down because a finished entry is overwritten by the last one before the last is
 		// removed, which keeps the removal cheap without skipping any entry.
-		int channels = channelsIn3D.Count;
-		for (int i=channels-1; i>=0; i-- )
+		for (int i=channelsIn3D.Count-1; i>=0; i-- )
 		{
 			if (channelsIn3D[i].channel.isPlaying && channelsIn3D[i].fake3D)
 				this.director.Fake3DSound( channelsIn3D[i].channel, channelsIn3D[i].position, 

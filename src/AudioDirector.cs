@@ -159,9 +159,7 @@ public class AudioDirector : MonoBehaviour
 	{
 		if (!registeredSources.ContainsKey(clip))
 		{
-			ArrayList audioSources=new ArrayList();
-			
-			registeredSources[clip]=audioSources;
+			registeredSources[clip]=new ArrayList();
 		}
 		
 		ArrayList sources = registeredSources[clip];

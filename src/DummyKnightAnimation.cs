@@ -10,9 +10,8 @@ public class DummyKnightAnimation : MonoBehaviour {
 	float lastKeyRotation;
 	
 	void LateUpdate() {
-		float keySpeed = keyUnwindSpeed;
 		if (key) {
-			lastKeyRotation += keySpeed * Time.deltaTime;
+			lastKeyRotation += keyUnwindSpeed * Time.deltaTime;
 			
 			var keyRotation = key.localRotation;
 			// The angle keeps growing and is applied on top of the current rotation, so the spin

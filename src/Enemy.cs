@@ -105,8 +105,7 @@ public class Enemy : MonoBehaviour
 					// Check for turning around
 			        if( ( Mathf.Sign( xDistance ) != Mathf.Sign( transform.right.x ) ) )
 					{
-						Vector3 newRight = transform.right*-1;
-			            transform.right = newRight;
+			            transform.right = transform.right*-1;
 			        }
 				}
 				

@@ -106,8 +106,7 @@ public class FireBatControl : MonoBehaviour
 				// Closer players shrink the orbit and lift the bat, e.g. at half
 				// viewPlayerDistance the radius halves and it rises half of preDiveVerticalOffset.
 				float distanceRatio = xDistance / viewPlayerDistance;
-				float dist = distanceRatio*orbitRadius;
-				offset *= dist;
+				offset *= distanceRatio*orbitRadius;
 				offset.y = (1.0f-distanceRatio)*preDiveVerticalOffset;
 			}
 			else

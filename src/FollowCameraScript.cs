@@ -250,8 +250,7 @@ public class FollowCameraScript : MonoBehaviour {
 		} else if (followTarget.rigidbody.velocity.y > 0) {
 			// Rising only moves the camera once the target leaves the upper window.
 			if (followTarget.position.y - currentPosition.y > trackingWindowUpY) {
-				float newY = followTarget.position.y - trackingWindowUpY;
-				result.y = newY;
+				result.y = followTarget.position.y - trackingWindowUpY;
 			}
 			currentState = State.TrackingAirUp;
 		}

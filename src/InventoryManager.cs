@@ -110,8 +110,7 @@ public class InventoryManager : MonoBehaviour {
         inventory["adjustments"] = adjustments;
 		inventory["version"] = inventoryFormatVersion.ToString();
 		
-		string jsonPackage = JsonWriter.Serialize(inventory);
-		return jsonPackage;
+		return JsonWriter.Serialize(inventory);
 	}
 	
 	/// <summary>
@@ -221,9 +220,7 @@ public class InventoryManager : MonoBehaviour {
         // Random bits shifted up by 15 and combined with the time
         int r = UnityEngine.Random.Range(0, 65546);
         r <<= 15;
-        int guid = seconds | r;
-
-        return guid;
+        return seconds | r;
     }
 	
 	/// <summary>
@@ -625,10 +622,8 @@ public class InventoryManager : MonoBehaviour {
     /// </summary>
     private void CalculateWalletFromSaveState()
     {
-		int value = 0;
-
         // Figure out how many coins you've earned!
-        value = CalculateEarnedFunds();
+        int value = CalculateEarnedFunds();
 
         // Honor adjustments in this calculation...
         foreach (KeyValuePair<string, object> pair in adjustments)

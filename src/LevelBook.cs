@@ -202,8 +202,7 @@ public class LevelBook : MonoBehaviour {
 		
 		while(Time.time < startTime + slideTime) {
 			float step = (Time.time - startTime) / slideTime;
-			float position = Mathfx.Hermite(startPosition, endPosition, step);
-			positionVector.x = position;
+			positionVector.x = Mathfx.Hermite(startPosition, endPosition, step);
 			transform.position = positionVector;
 			
 			yield return null;

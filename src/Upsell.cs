@@ -33,8 +33,7 @@ public class Upsell : MonoBehaviour
 		float timeStart = Time.time;
 		Vector3 currentPosition = transform.position;
 		while (Time.time < timeStart + slideOutTime) {
-			float x = Mathfx.Sinerp(oldX, targetX, (Time.time - timeStart) / slideOutTime);
-			currentPosition.x = x;
+			currentPosition.x = Mathfx.Sinerp(oldX, targetX, (Time.time - timeStart) / slideOutTime);
 			transform.position = currentPosition;
 			yield return null;
 		}
