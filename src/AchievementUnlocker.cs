@@ -18,8 +18,6 @@ public class AchievementUnlocker : MonoBehaviour
 	/// completed.
 	/// </summary>
 	private const string worldProgress = "world_{0}_progress";
-	private const int worldCount = 4;
-	private const int levelsPerWorld = 13;
 
 	private static AchievementUnlocker _instance;
 
@@ -48,7 +46,7 @@ public class AchievementUnlocker : MonoBehaviour
 
 	public void LevelCompleted(int world, int level, int coins, bool secret, GameProgression.Rank rank)
 	{
-		Raise(string.Format(worldProgress, world), (level + 1) * earned / levelsPerWorld);
+		Raise(string.Format(worldProgress, world), (level + 1) * earned / GameProgression.LevelsPerWorld);
 		if (rank == GameProgression.Rank.S)
 			Raise(rankS, earned);
 		if (secret)
@@ -77,7 +75,7 @@ public class AchievementUnlocker : MonoBehaviour
 	/// </summary>
 	public void ValidateAchievements()
 	{
-		for (int world = 0; world < worldCount; world++)
+		for (int world = 0; world < GameProgression.WorldCount; world++)
 			Validate(string.Format(worldProgress, world));
 		Validate(rankS);
 		Validate(secretFound);

@@ -167,7 +167,7 @@ public class CardController : MonoBehaviour {
 	void UnlockCards(int world, Transform parent) {
 		MasterOfUnlocking master = MasterOfUnlocking.Instance;
 		GameProgression progress = GameProgression.Instance;
-		for (int i = 0; i < 13; ++i) {
+		for (int i = 0; i < GameProgression.LevelsPerWorld; ++i) {
 			if (progress.IsLevelSecretCollected(world, i)) {
 				string cardName = master.GetCardName(world, i);
 				if (cardName != null) {

@@ -85,7 +85,7 @@ public class LevelBook : MonoBehaviour {
 		GameProgression progress = GameProgression.Instance;
 		// Levels 0 to 11 use the normal templates and level 12 uses the Knightmare set; with six
 		// slots per level, placementNodes needs at least 78 entries.
-		int totalLevelsPerWorld = 13;	// This can overlap the next world, no problem as long as it doesn't overlap our coord space.
+		int totalLevelsPerWorld = GameProgression.LevelsPerWorld;	// This can overlap the next world, no problem as long as it doesn't overlap our coord space.
 		int j;
 		for(j = 0; j < totalLevelsPerWorld; j++) {
 			SetupLevel(j, world, progress.IsLevelLocked(world, j), progress.IsLevelCompleted(world, j), progress.GetLevelRank(world, j), progress.AreLevelCoinsCollected(world, j), progress.IsLevelSecretCollected(world, j));
@@ -177,7 +177,7 @@ public class LevelBook : MonoBehaviour {
 		
 		LevelSelectButton levelSelectButton = created.gameObject.AddComponent<LevelSelectButton>();
 		levelSelectButton.Index = levelIndex;
-		created.gameObject.layer = 9;
+		created.gameObject.layer = (int)Constants.Layers.TriggerTouch;
 		
 		// Save pointers to allocated objects for freeing in ResetBook
 		allocatedObjectsList.Add(created.gameObject);

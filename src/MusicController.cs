@@ -38,8 +38,8 @@ public class MusicController : MonoBehaviour
 		if (fromLevel != toLevel)
 		{
 			// Level indices below 6 are menu screens; 3 is the store and 4 is the card screen.
-			bool afterStartLevel = (fromLevel < 6);
-			bool toStartLevel = (toLevel < 6);
+			bool afterStartLevel = (fromLevel < (int)Constants.Scene.FirstLevel);
+			bool toStartLevel = (toLevel < (int)Constants.Scene.FirstLevel);
 			
 			bool afterBossLevel = GameProgression.Instance.IsBossLevel(fromLevel);
 			bool toBossLevel = GameProgression.Instance.IsBossLevel(toLevel);
@@ -50,7 +50,7 @@ public class MusicController : MonoBehaviour
 			
 			if (afterStartLevel && toStartLevel)
 			{
-				if (fromLevel == 3 || toLevel == 3)	// store
+				if (fromLevel == (int)Constants.Scene.Store || toLevel == (int)Constants.Scene.Store)	// store
 				{
 					switchedMusic = true;
 				}
@@ -71,9 +71,9 @@ public class MusicController : MonoBehaviour
 	{
 		string musicClip = menuMusic;
 
-			if (level < 6)
+			if (level < (int)Constants.Scene.FirstLevel)
 			{
-				if (level == 3)
+				if (level == (int)Constants.Scene.Store)
 				{
 					musicClip = storeMusic;
 				}
@@ -98,7 +98,7 @@ public class MusicController : MonoBehaviour
 			{
 				// World lookup uses the level index minus the 6 menu slots, so level 6 is passed
 				// as 0.
-				int adjustedLevel = level - 6;
+				int adjustedLevel = level - (int)Constants.Scene.FirstLevel;
 				
 				int world = GameProgression.Instance.GetLevelWorld(adjustedLevel);
 				switch (world)
