@@ -64,7 +64,7 @@ public class DummyKnightMotion : MonoBehaviour
 			else if (hit.Type == HitRecord.HitType.Normal ||
 				hit.Type == HitRecord.HitType.Enemy)
 			{
-				/// Get a detailed collision report
+				// Get a detailed collision report
 				bool shieldSide = hit.Collider == shieldUpVolume.collider;
 				// The hit's own collider decides the side first; contact points below can only add
 				// sides, never clear them.

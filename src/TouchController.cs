@@ -12,7 +12,7 @@ public class TouchController : MonoBehaviour
 	void Start()
 	{
 		lastHorzAxis = 0;
-		lastHorzAxis = 0;
+		lastVertAxis = 0;
 		Input.ResetInputAxes();
 		// On these device models the jump and attack buttons are read from separate input names.
 		if (SystemInfo.deviceModel.Contains("R800") ||
